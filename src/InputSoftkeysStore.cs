@@ -1,0 +1,43 @@
+using UnityEngine;
+using System.Collections;
+
+public class InputSoftkeysStore : MonoBehaviour {
+	public static InputSoftkeysStore Instance;
+	public MenuSceneLauncher launcher;
+	public ButtonFunctions bf;
+	/// <summary>
+	/// A prompt can clear this during the one-frame wait to cancel leaving.
+	/// </summary>
+	private bool menuFlag;
+	
+	void Awake () {
+		Instance=this;
+	}
+	
+	void Update () {
+		if(Input.GetKeyDown(KeyCode.Escape)){
+			menuFlag=true;
+			StartCoroutine(CoMenuScene());
+		}
+	}
+	
+	IEnumerator CoMenuScene(){
+		// The one-frame delay lets a prompt's back handler in the same frame call CancelMenuScene
+		// first.
+		yield return null;//evitamos que el procesamiento del mismo evento se solape con otro hecho previamente, como si justo
+		//antes de entrar aqui el usuario hubiera pulsado el boton de bAutoDisabler, lo cual provocaria cancelar el menuScene
+		if(menuFlag){
+			// A launcher takes priority. The bf field is used only when no launcher is set.
+			if(launcher!=null) launcher.MenuScenePending();//for the moment, only used by shop in menu scene
+			else if(bf!=null) bf.LaunchStoreSceneNoLoading();
+			
+			if (AudioEnabledManager.Instance.IsAudioFxEnabled()){
+			AudioController.Play("Button");
+			}
+		}
+	}
+	
+	public void CancelMenuScene(){//called by prompt
+		menuFlag=false;
+	}
+}
