@@ -34,7 +34,8 @@ public class PlayerControl : MonoBehaviour {
     public enum Costumes
     {
         Cowboy,
-        Ninja
+        Ninja,
+        None
     };
 
     public enum BreakableObstacleTypes
