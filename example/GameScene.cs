@@ -149,9 +149,11 @@ public static class GameScene
 		fx.itemBadPickup = Effect("ItemBadPickupFX");
 		fx.foilPickup = Effect("FoilPickupFX");
 
-		// The crash effect turns itself off once its particles are gone.
+		// The crash effect turns itself off once its particles are gone (1 s), before its 2 s
+		// lifetime runs out.
 		fx.crash = Effect("CrashFX", 2f);
 		fx.crash.AddComponent<ParticleSystem>().duration = 1f;
+		fx.crash.transform.Find("Particles").GetComponent<ParticleSystem>().duration = 1f;
 		fx.crash.AddComponent<AutoDestructShuriken>().OnlyDeactivate = true;
 
 		// Auras stop emitting after a while; Reset makes a replayed one emit again.
@@ -260,10 +262,12 @@ public static class GameScene
 		{
 			TutorialSigns("Tuto1"),
 			TutorialSigns("Tuto2", 25f),
-			TutorialSigns("Tuto3", 15f, 60f),
-			TutorialSigns("Tuto4", 20f, 38f, 55f),
-			TutorialSigns("Tuto5", 30f, 45f, 86f),
-			TutorialSigns("Tuto6", 15f, 45f),
+			// A sign that asks for a jump, roll, attack or costume change stands 3-4 m before its
+			// obstacle, so the action taken as soon as time slows clears it.
+			TutorialSigns("Tuto3", 21f, 66f),
+			TutorialSigns("Tuto4", 26f, 44f, 59f),
+			TutorialSigns("Tuto5", 30f, 48f, 88f),
+			TutorialSigns("Tuto6", 16f, 46f),
 			TutorialSigns("Tuto7", 35f, 78f)
 		};
 

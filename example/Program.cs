@@ -30,6 +30,8 @@ public static class Program
 		EngineHost.QuitHandler = () =>
 		{
 			watcher.PrintChanges();
+			// Unity saves the progress when the application quits.
+			PlayerPrefs.Save();
 			Console.WriteLine("quit");
 			Console.Out.Flush();
 			Environment.Exit(0);
@@ -60,6 +62,7 @@ public static class Program
 			}
 			watcher.PrintChanges();
 		}
+		PlayerPrefs.Save();
 		return 0;
 	}
 
@@ -186,6 +189,7 @@ public class Watcher
 	class Seen
 	{
 		public bool active;
+		// Compared by reference: a parent destroyed since still counts as one.
 		public GameObject parent;
 	}
 
@@ -218,7 +222,7 @@ public class Watcher
 		{
 			foreach (KeyValuePair<GameObject, Seen> old in objects)
 			{
-				if (!now.ContainsKey(old.Key) && old.Value.active && (old.Value.parent == null || now.ContainsKey(old.Value.parent)))
+				if (!now.ContainsKey(old.Key) && old.Value.active && ((object)old.Value.parent == null || now.ContainsKey(old.Value.parent)))
 				{
 					Console.WriteLine("-" + old.Key.name);
 				}
@@ -230,7 +234,7 @@ public class Watcher
 			Seen seen = now[go];
 			bool changed = objects.TryGetValue(go, out before)
 				? before.active != seen.active
-				: seen.active && (seen.parent == null || objects.ContainsKey(seen.parent));
+				: seen.active && ((object)seen.parent == null || objects.ContainsKey(seen.parent));
 			if (print && changed)
 			{
 				Console.WriteLine((seen.active ? "+" : "-") + go.name);

@@ -71,6 +71,18 @@ public class BillingBasicStuff : MonoBehaviour
 		// Set the public key
 		GoogleIAB.init( @"YOUR_GOOGLE_PLAY_PUBLIC_KEY" );
 	}
+	
+	// The events outlive the scene: a later visit to the store must not reach this one's handlers.
+	void OnDestroy () {
+		GoogleIABManager.billingSupportedEvent -= AndroidBillingLive;
+		GoogleIABManager.billingNotSupportedEvent -= AndroidBillingUnsupported;
+		GoogleIABManager.queryInventorySucceededEvent -= AndroidQueryInventorySucceded;
+		GoogleIABManager.queryInventoryFailedEvent -= AndroidQueryInventoryFailed;
+		GoogleIABManager.purchaseSucceededEvent -= AndroidPurchaseSucceeded;
+		GoogleIABManager.purchaseFailedEvent -= AndroidPurchaseFailed;
+		GoogleIABManager.consumePurchaseSucceededEvent -= AndroidCosumeSucceded;
+		GoogleIABManager.consumePurchaseFailedEvent -= AndroidCosumeFailed;
+	}
 
 	
 	public void AndroidBillingLive()

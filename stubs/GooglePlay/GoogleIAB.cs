@@ -18,7 +18,7 @@ public static class GoogleIAB
 	private const string NotPaidMessage = "Purchase not paid: billing is not available here";
 
 	// Products bought in this run and not consumed yet.
-	internal static readonly Dictionary<string, GooglePurchase> unconsumed = new Dictionary<string, GooglePurchase>();
+	private static readonly Dictionary<string, GooglePurchase> unconsumed = new Dictionary<string, GooglePurchase>();
 
 	/// <summary>
 	/// Raises billingSupportedEvent.

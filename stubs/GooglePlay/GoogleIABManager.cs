@@ -22,20 +22,6 @@ public static class GoogleIABManager
 	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
 	public static event Action<string> consumePurchaseFailedEvent;
 
-	// The host's Reset: a new run of the game starts with no handlers from scenes already gone.
-	internal static void Clear()
-	{
-		billingSupportedEvent = null;
-		billingNotSupportedEvent = null;
-		queryInventoryFailedEvent = null;
-		queryInventorySucceededEvent = null;
-		purchaseSucceededEvent = null;
-		purchaseFailedEvent = null;
-		consumePurchaseSucceededEvent = null;
-		consumePurchaseFailedEvent = null;
-		GoogleIAB.unconsumed.Clear();
-	}
-
 	internal static void RaiseBillingSupported()
 	{
 		if (billingSupportedEvent != null)

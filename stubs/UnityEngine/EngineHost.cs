@@ -17,8 +17,7 @@ namespace UnityEngine
 		public static IEnumerable<GameObject> AllObjects => Engine.LiveObjects();
 
 		// Destroys everything (live objects and prefabs) and resets Time, Input, the Resources
-		// cache, PlayerPrefs' memory (reread from the file on next use), the billing stand-in's
-		// handlers and purchases, and the scene state.
+		// cache, PlayerPrefs' memory (reread from the file on next use) and the scene state.
 		// SceneLoader, QuitHandler and the Random generator are kept.
 		public static void Reset()
 		{
@@ -28,7 +27,6 @@ namespace UnityEngine
 			Resources.Clear();
 			Shader.ClearCache();
 			PlayerPrefs.Forget();
-			GoogleIABManager.Clear();
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			QuitRequested = false;
 			CurrentScene = null;
@@ -72,6 +70,12 @@ namespace UnityEngine
 		public static void Seed(int seed)
 		{
 			Random.Seed(seed);
+		}
+
+		// How many bursts a legacy emitter has emitted since its particles were last cleared.
+		public static int EmittedBursts(ParticleEmitter emitter)
+		{
+			return emitter.bursts;
 		}
 
 		// What an NGUI button does on a click: calls method (public or private, with no parameter

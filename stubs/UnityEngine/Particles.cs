@@ -82,19 +82,23 @@ namespace UnityEngine
 		}
 	}
 
-	// Legacy emitter: state only.
+	// Legacy emitter: state only; counts the bursts emitted since the last clear (for the host).
 	public class ParticleEmitter : Component
 	{
+		internal int bursts;
+
 		public bool emit { get; set; } = true;
 		public float minEmission { get; set; } = 50f;
 		public float maxEmission { get; set; } = 50f;
 
 		public void Emit()
 		{
+			bursts++;
 		}
 
 		public void ClearParticles()
 		{
+			bursts = 0;
 		}
 	}
 }

@@ -1,0 +1,352 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The main menu (InputMenu, SkinPickerMainMenu, StoreSceneLauncher), the options screen
+/// (OptionsControl, AudioEnabledManager, SkinPickerOptions, InputSoftkeysOptions), the game
+/// scene's SkinPicker, and the small helpers where the scenes use them.
+/// </summary>
+public class MenuTests
+{
+	static readonly string[] MenuButtons = { "ButtonPlay", "ButtonStore", "ButtonOptions", "ButtonCredits" };
+
+	static ValuableItemsManager Vim
+	{
+		get { return ValuableItemsManager.Instance; }
+	}
+
+	static bool ColliderOn(string name)
+	{
+		return TestHost.Find(name).GetComponent<Collider>().enabled;
+	}
+
+	static void AssertMenuButtonsOn(bool on)
+	{
+		foreach (string button in MenuButtons)
+		{
+			Assert.Equal(on, ColliderOn(button));
+		}
+	}
+
+	/// <summary>
+	/// Runs the action and returns what it printed.
+	/// </summary>
+	static string Output(Action action)
+	{
+		TextWriter old = Console.Out;
+		StringWriter writer = new StringWriter();
+		Console.SetOut(writer);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(old);
+		}
+		return writer.ToString();
+	}
+
+	static string Output(params string[] commands)
+	{
+		return Output(() => TestHost.Run(commands));
+	}
+
+	static int Count(string text, string line)
+	{
+		return Regex.Matches(text, "^" + Regex.Escape(line) + "\r?$", RegexOptions.Multiline).Count;
+	}
+
+	/// <summary>
+	/// The scene loaded again (as on a new visit) and its first frame run.
+	/// </summary>
+	static void Load(string scene)
+	{
+		Application.LoadLevel(scene);
+		EngineHost.Step(1f / 30f);
+	}
+
+	static string Texture(Material material)
+	{
+		return material.mainTexture.name;
+	}
+
+	static string SavedFile()
+	{
+		return File.ReadAllText(Environment.GetEnvironmentVariable("PLAYERPREFS_FILE"));
+	}
+
+	[Fact]
+	public void BackKeyClosesTheCreditsThenAsksAndQuits()
+	{
+		TestHost.Start("MainMenuScene");
+		TestHost.Run("send Credits ActivateInScene");
+		string output = Output("key escape");
+		Assert.False(TestHost.Active("Credits"));
+		Assert.False(ColliderOn("ButtonCloseCredits"));
+		AssertMenuButtonsOn(false);
+		Assert.Equal(1, Count(output, "audio: Play Button"));
+		Assert.Equal(1, Count(output, "audio: Play PageFlip"));
+		TestHost.Run("wait 2.1");
+		AssertMenuButtonsOn(true);
+
+		TestHost.Run("key escape");
+		Assert.True(TestHost.Active("PromptQuit"));
+		Assert.True(TestHost.Active("RootSprite"));
+		Assert.Equal(0.25f, TestHost.Find("RootSprite").GetComponent<UISprite>().color.r);
+		AssertMenuButtonsOn(false);
+
+		output = Output("wait 0.5", "key escape");
+		Assert.Equal(1, Count(output, "audio: Play Button"));
+		Assert.True(TestHost.Find("ButtonQuitYes").GetComponent<Animation>().IsPlaying("QuitYes"));
+		Assert.False(EngineHost.QuitRequested);
+		TestHost.Run("wait 0.3");
+		Assert.True(EngineHost.QuitRequested);
+	}
+
+	[Fact]
+	public void WithSoundsOffTheMenuPlaysNothing()
+	{
+		TestHost.Start("MainMenuScene", "audioFxEnabled\tint\t0");
+		Assert.False(TestHost.Find("ButtonPlay").GetComponent<UIPlaySound>().enabled);
+		string output = Output("send Credits ActivateInScene", "key escape", "wait 1.1", "key escape", "key escape", "wait 0.3");
+		Assert.False(TestHost.Active("Credits"));
+		Assert.True(EngineHost.QuitRequested);
+		Assert.DoesNotContain("audio:", output);
+	}
+
+	[Fact]
+	public void CreditsReopenOnTheirFirstPageAndCloseOnceASecond()
+	{
+		TestHost.Start("MainMenuScene");
+		TestHost.Run("send Credits ActivateInScene");
+		// The player turned to the second page.
+		TestHost.Find("CreditsPage1").SetActive(false);
+		TestHost.Find("CreditsPage2").SetActive(true);
+		TestHost.Run("key escape");
+		Assert.False(TestHost.Active("Credits"));
+
+		TestHost.Run("send Credits ActivateInScene");
+		Assert.True(TestHost.Active("CreditsPage1"));
+		Assert.False(TestHost.Active("CreditsPage2"));
+		Assert.True(TestHost.Active("ButtonCloseCredits"));
+		Assert.True(ColliderOn("ButtonCloseCredits"));
+
+		// Within a second of the last close the back key asks to quit instead.
+		TestHost.Run("key escape");
+		Assert.True(TestHost.Active("Credits"));
+		Assert.True(TestHost.Active("PromptQuit"));
+	}
+
+	[Fact]
+	public void SavedSkinsDressTheCharacters()
+	{
+		TestHost.Start("MainMenuScene");
+		Vim.SaveSkinSallyNinja(2);
+		Vim.SaveSkinSallyCowboy(1);
+		Load("MainMenuScene");
+		SkinPickerMainMenu menu = TestHost.Find("SkinPickerMainMenu").GetComponent<SkinPickerMainMenu>();
+		Assert.Equal("SALLY_Ninja3_1", Texture(menu.SallyNinja1));
+		Assert.Equal("SALLY_Ninja3_2", Texture(menu.SallyNinja2));
+
+		Load("GameScene");
+		SkinPicker game = TestHost.Find("SkinPicker").GetComponent<SkinPicker>();
+		Assert.Equal("SALLY_Cowboy2_1", Texture(game.SallyCowboy1));
+		Assert.Equal("SALLY_Cowboy2_2", Texture(game.SallyCowboy2));
+		Assert.Equal("SALLY_Ninja3_1", Texture(game.SallyNinja1));
+		Assert.Equal("SALLY_Ninja3_2", Texture(game.SallyNinja2));
+
+		// A save changed by hand no longer matches its checksum: the first skins.
+		PlayerPrefs.SetInt("SkinSallyNinjaIndex", PlayerPrefs.GetInt("SkinSallyNinjaIndex") + 1);
+		PlayerPrefs.SetInt("SkinSallyCowboyIndex", PlayerPrefs.GetInt("SkinSallyCowboyIndex") + 1);
+		Load("GameScene");
+		game = TestHost.Find("SkinPicker").GetComponent<SkinPicker>();
+		Assert.Equal("SALLY_Cowboy1_1", Texture(game.SallyCowboy1));
+		Assert.Equal("SALLY_Ninja1_2", Texture(game.SallyNinja2));
+		Load("MainMenuScene");
+		menu = TestHost.Find("SkinPickerMainMenu").GetComponent<SkinPickerMainMenu>();
+		Assert.Equal("SALLY_Ninja1_1", Texture(menu.SallyNinja1));
+		Assert.Equal("SALLY_Ninja1_2", Texture(menu.SallyNinja2));
+	}
+
+	[Fact]
+	public void StorePendingRipsTheSheetAndLoadsTheStore()
+	{
+		TestHost.Start("MainMenuScene");
+		string output = Output("send StoreSceneLauncher StoreScenePending");
+		Assert.Equal(1, Count(output, "audio: Play PaperRipSound"));
+		Assert.True(TestHost.Active("StoreSceneLauncher"));
+		TestHost.Run("wait 0.6");
+		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
+		TestHost.Run("wait 0.1");
+		Assert.Equal("StoreScene", EngineHost.CurrentScene);
+	}
+
+	[Fact]
+	public void ComingBackFromTheStoreTheSheetPlaysBackFaster()
+	{
+		TestHost.Start("MainMenuScene");
+		TestHost.Run("send StoreSceneLauncher StartFromStore", "wait 0.2");
+		Assert.True(TestHost.Active("StoreSceneLauncher"));
+		// The 0.4 s clip at 1.4 times its speed.
+		TestHost.Run("wait 0.15");
+		Assert.False(TestHost.Active("StoreSceneLauncher"));
+		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
+	}
+
+	[Fact]
+	public void CostumePreviewPlaysEachVariantOnce()
+	{
+		TestHost.Start("OptionsScene");
+		string output = Output("send OptionsControl ChangeToCowboyCostume1");
+		Assert.True(TestHost.Active("SallyCowboy"));
+		Assert.False(TestHost.Active("SallyNinja"));
+		Assert.True(TestHost.Active("CostumeCowboyFX(Clone)"));
+		Assert.Equal(1, Count(output, "audio: Play CostumeCowboy"));
+		Assert.Equal(0, Count(Output("send OptionsControl ChangeToCowboyCostume1"), "audio: Play CostumeCowboy"));
+		Assert.Equal(1, Count(Output("send OptionsControl ChangeToCowboyCostume2"), "audio: Play CostumeCowboy"));
+
+		output = Output("send OptionsControl ChangeToNinjaCostume3");
+		Assert.True(TestHost.Active("SallyNinja"));
+		Assert.False(TestHost.Active("SallyCowboy"));
+		Assert.True(TestHost.Active("CostumeNinjaFX(Clone)"));
+		Assert.Equal(1, Count(output, "audio: Play CostumeNinja"));
+
+		output = Output("send OptionsControl ChangeCostume");
+		Assert.True(TestHost.Active("SallyCowboy"));
+		Assert.False(TestHost.Active("SallyNinja"));
+		Assert.DoesNotContain("audio:", output);
+
+		TestHost.Run("send OptionsControl AttackAnim");
+		Animation cowboy = TestHost.Find("SallyCowboy").GetComponent<Animation>();
+		Assert.True(cowboy.IsPlaying("AttackStill"));
+		TestHost.Run("wait 0.6");
+		Assert.True(cowboy.IsPlaying("Idle"));
+		TestHost.Run("send OptionsControl ChangeCostume", "send OptionsControl AttackAnim");
+		Assert.True(TestHost.Find("SallyNinja").GetComponent<Animation>().IsPlaying("Attack"));
+	}
+
+	[Fact]
+	public void SoundAndMusicTogglesAreSavedAndHeard()
+	{
+		TestHost.Start("OptionsScene");
+		string output = Output("send OptionsControl ToggleFXEnabled");
+		Assert.Equal(1, Count(output, "audio: volume SFX 0"));
+		Assert.True(TestHost.Active("TachadoFX"));
+		Assert.False(TestHost.Find("ButtonFX").GetComponent<UIPlaySound>().enabled);
+		Assert.Contains("audioFxEnabled\tint\t0", SavedFile());
+
+		output = Output("send OptionsControl ToggleMusicEnabled");
+		Assert.Equal(1, Count(output, "audio: volume Music 0"));
+		Assert.True(TestHost.Active("TachadoMusic"));
+		Assert.Contains("audioMusicEnabled\tint\t0", SavedFile());
+
+		output = Output("send OptionsControl ToggleMusicEnabled", "send OptionsControl ToggleFXEnabled");
+		Assert.Equal(1, Count(output, "audio: volume Music 0.65"));
+		Assert.Equal(1, Count(output, "audio: volume SFX 1"));
+		Assert.False(TestHost.Active("TachadoMusic"));
+		Assert.False(TestHost.Active("TachadoFX"));
+		Assert.True(TestHost.Find("ButtonMusic").GetComponent<UIPlaySound>().enabled);
+		Assert.Contains("audioFxEnabled\tint\t1", SavedFile());
+		Assert.Contains("audioMusicEnabled\tint\t1", SavedFile());
+
+		// Both off again: the game scene starts silent.
+		TestHost.Run("send OptionsControl ToggleMusicEnabled", "send OptionsControl ToggleFXEnabled");
+		output = Output(() => Load("GameScene"));
+		Assert.Equal(1, Count(output, "audio: volume SFX 0"));
+		Assert.Equal(1, Count(output, "audio: volume Music 0"));
+	}
+
+	[Fact]
+	public void OptionsStartWithTheSavedSettingsOff()
+	{
+		string output = Output(() => TestHost.Start("OptionsScene", "audioFxEnabled\tint\t0", "audioMusicEnabled\tint\t0"));
+		Assert.True(TestHost.Active("TachadoFX"));
+		Assert.True(TestHost.Active("TachadoMusic"));
+		Assert.False(TestHost.Find("ButtonFX").GetComponent<UIPlaySound>().enabled);
+		Assert.Contains("audio: volume Music 0.01\naudio: PlayMusic MenuTheme\naudio: volume Music 0", output.Replace("\r", ""));
+	}
+
+	[Fact]
+	public void SkinButtonsFollowWhatIsAvailable()
+	{
+		TestHost.Start("OptionsScene");
+		SkinPickerOptions skins = TestHost.Find("SkinPickerOptions").GetComponent<SkinPickerOptions>();
+		Assert.True(ColliderOn("ButtonCowboySkin1"));
+		Assert.False(ColliderOn("ButtonCowboySkin3"));
+		Assert.False(ColliderOn("ButtonNinjaSkin2"));
+		Assert.NotEqual(Color.white, TestHost.Find("ButtonNinjaSkin2").GetComponent<UISprite>().color);
+		TestHost.Run("send SkinPickerOptions ApplyCowboySkin3");
+		Assert.Equal("SALLY_Cowboy1_1", Texture(skins.SallyCowboy1));
+		int index = -1;
+		Assert.True(Vim.ReadSkinSallyCowboy(ref index));
+		Assert.Equal(0, index);
+
+		Vim.SaveAvailableSkinSC3(true);
+		Vim.SaveAvailableSkinSN2(true);
+		Load("OptionsScene");
+		skins = TestHost.Find("SkinPickerOptions").GetComponent<SkinPickerOptions>();
+		Assert.True(ColliderOn("ButtonCowboySkin3"));
+		Assert.True(ColliderOn("ButtonNinjaSkin2"));
+		Assert.False(ColliderOn("ButtonCowboySkin2"));
+		TestHost.Run("send SkinPickerOptions ApplyCowboySkin3", "send SkinPickerOptions ApplyNinjaSkin2");
+		Assert.Equal("SALLY_Cowboy4_1", Texture(skins.SallyCowboy1));
+		Assert.Equal("SALLY_Ninja2_2", Texture(skins.SallyNinja2));
+
+		// The choice is saved: the next visit starts with it.
+		Load("OptionsScene");
+		skins = TestHost.Find("SkinPickerOptions").GetComponent<SkinPickerOptions>();
+		Assert.Equal("SALLY_Cowboy4_2", Texture(skins.SallyCowboy2));
+		Assert.Equal("SALLY_Ninja2_1", Texture(skins.SallyNinja1));
+	}
+
+	[Fact]
+	public void BackKeyReversesTheScreenAndLoadsTheMenuOnce()
+	{
+		TestHost.Start("OptionsScene");
+		TestHost.Run("send OptionsControl ChangeToCowboyCostume1");
+		string output = Output("key escape");
+		Assert.True(TestHost.Active("SallyNinja"));
+		Assert.False(TestHost.Active("SallyCowboy"));
+		Assert.Equal(1, Count(output, "audio: Play CostumeNinja"));
+		Assert.False(ColliderOn("ButtonBack"));
+		AnimationState camera = TestHost.Find("OptionsCamera").GetComponent<Animation>()["OptionsCamera"];
+		Assert.True(camera.speed < 0f);
+
+		// A second back key does not start the way back again.
+		TestHost.Run("wait 0.5", "key escape");
+		Assert.True(camera.time < 0.6f);
+		TestHost.Run("wait 0.5");
+		Assert.Equal("OptionsScene", EngineHost.CurrentScene);
+		TestHost.Run("wait 0.2");
+		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
+	}
+
+	[Fact]
+	public void MenuPanelFadesInFromInvisible()
+	{
+		TestHost.Start("MainMenuScene");
+		Application.LoadLevel("MainMenuScene");
+		UIPanel panel = TestHost.Find("MainMenuUI").GetComponent<UIPanel>();
+		Assert.Equal(0f, panel.alpha);
+		TestHost.Run("wait 0.5");
+		Assert.Equal(1f, panel.alpha);
+	}
+
+	[Fact]
+	public void ResultsScreenShowsTheXpPanelOnlyAfterTheTutorial()
+	{
+		TestHost.Start("GameScene");
+		TestHost.Run("wait 40");
+		Assert.True(TestHost.Active("GameOverHUD"));
+		Assert.False(TestHost.Active("XpPanel"));
+
+		TestHost.Start("GameScene", "TutorialFinished\tint\t1");
+		TestHost.Run("wait 40");
+		Assert.True(TestHost.Active("GameOverHUD"));
+		Assert.True(TestHost.Active("XpPanel"));
+	}
+}

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts a scene as the example does, on a fresh progress file, and drives it with the
+/// example's own commands.
+/// </summary>
+public static class TestHost
+{
+	/// <summary>
+	/// A new progress file holding the given lines (key, type, value separated by tabs), then the
+	/// named scene built and its first frame run.
+	/// </summary>
+	public static void Start(string scene, params string[] prefsLines)
+	{
+		Start(1, scene, prefsLines);
+	}
+
+	/// <summary>
+	/// As Start, with the random generator seeded to pick a generated path.
+	/// </summary>
+	public static void Start(int seed, string scene, params string[] prefsLines)
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		string file = Path.Combine(folder, "playerprefs.txt");
+		File.WriteAllLines(file, prefsLines);
+		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", file);
+		EngineHost.Reset();
+		EngineHost.Seed(seed);
+		EngineHost.SceneLoader = Scenes.Build;
+		Scenes.Build(scene);
+		EngineHost.Step(1f / 30f);
+	}
+
+	/// <summary>
+	/// Runs example commands, one a line.
+	/// </summary>
+	public static void Run(params string[] commands)
+	{
+		foreach (string command in commands)
+		{
+			Program.Run(command.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+		}
+	}
+
+	/// <summary>
+	/// Runs example commands and returns what they printed.
+	/// </summary>
+	public static string Capture(params string[] commands)
+	{
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			Run(commands);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return output.ToString();
+	}
+
+	/// <summary>
+	/// The same progress file, the scene built anew: the next launch of the game.
+	/// </summary>
+	public static void Restart(string scene)
+	{
+		EngineHost.Reset();
+		Scenes.Build(scene);
+		EngineHost.Step(1f / 30f);
+	}
+
+	public static GameObject Find(string name)
+	{
+		GameObject go = Program.Find(name);
+		Assert.True(go != null, "no object named " + name);
+		return go;
+	}
+
+	public static string Label(string name)
+	{
+		return Find(name).GetComponent<UILabel>().text;
+	}
+
+	public static bool Active(string name)
+	{
+		return Find(name).activeInHierarchy;
+	}
+}

@@ -1,0 +1,92 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The checksummed saved items (ValuableItemsManager) and the store's trading rules
+/// (TradingBasicStuff), through the store scene that holds them.
+/// </summary>
+public class ValuableItemsTests
+{
+	[Fact]
+	public void FirstLaunchWritesEveryItemAtZeroAndSavedCountsReadBackNextLaunch()
+	{
+		TestHost.Start("StoreScene");
+		ValuableItemsManager items = ValuableItemsManager.Instance;
+		int count = -1;
+		bool skin = true;
+		Assert.True(items.ReadCoins(ref count) && count == 0);
+		Assert.True(items.ReadFoilCards(ref count) && count == 0);
+		Assert.True(items.ReadShields3(ref count) && count == 0);
+		Assert.True(items.ReadSkinSallyNinja(ref count) && count == 0);
+		Assert.True(items.ReadAvailableSkinSN3(ref skin) && !skin);
+
+		items.SaveCoins(1234);
+		items.SaveShields2(3);
+		TestHost.Restart("StoreScene");
+
+		items = ValuableItemsManager.Instance;
+		Assert.True(items.ReadCoins(ref count));
+		Assert.Equal(1234, count);
+		Assert.True(items.ReadShields2(ref count));
+		Assert.Equal(3, count);
+		Assert.Equal("1234 ", TestHost.Label("CoinsLabel"));
+	}
+
+	[Fact]
+	public void AValueChangedBehindItsBackFailsToReadAndLeavesTheCountAsItWas()
+	{
+		TestHost.Start("StoreScene");
+		ValuableItemsManager items = ValuableItemsManager.Instance;
+		items.SaveFoilCards(40);
+		PlayerPrefs.SetInt("FoilCardCount", PlayerPrefs.GetInt("FoilCardCount") + 1);
+
+		int count = 7;
+		Assert.False(items.ReadFoilCards(ref count));
+		Assert.Equal(7, count);
+
+		// A checksum copied from another item does not pass either.
+		items.SaveCoins(40);
+		PlayerPrefs.SetString("FCH", PlayerPrefs.GetString("CCH"));
+		PlayerPrefs.SetInt("FoilCardCount", PlayerPrefs.GetInt("NormalCardCount"));
+		Assert.False(items.ReadFoilCards(ref count));
+		Assert.Equal(7, count);
+	}
+
+	[Fact]
+	public void TradingPaysThePriceAndGrantsTheItemOnlyWhenTheBalanceIsEnough()
+	{
+		TestHost.Start("StoreScene");
+		ValuableItemsManager items = ValuableItemsManager.Instance;
+		TradingBasicStuff trading = TradingBasicStuff.Instance;
+		int count = 0;
+		bool skin = false;
+
+		items.SaveCoins(PricesTradeAndBuy.shield1CoinsPrice + 50);
+		Assert.True(trading.TryTradeItem(TradingBasicStuff.ItemId.Shield1, TradingBasicStuff.TradeType.Coins));
+		Assert.True(items.ReadCoins(ref count));
+		Assert.Equal(50, count);
+		Assert.True(items.ReadShields1(ref count));
+		Assert.Equal(1, count);
+
+		Assert.False(trading.TryTradeItem(TradingBasicStuff.ItemId.Shield1, TradingBasicStuff.TradeType.Coins));
+		Assert.True(items.ReadCoins(ref count));
+		Assert.Equal(50, count);
+		Assert.True(items.ReadShields1(ref count));
+		Assert.Equal(1, count);
+
+		items.SaveFoilCards(PricesTradeAndBuy.skinFoilsPrice);
+		Assert.True(trading.TryTradeItem(TradingBasicStuff.ItemId.NinjaSkin2, TradingBasicStuff.TradeType.Foils));
+		Assert.True(items.ReadFoilCards(ref count));
+		Assert.Equal(0, count);
+		Assert.True(items.ReadAvailableSkinSN2(ref skin));
+		Assert.True(skin);
+
+		// Skins have no coin price, and an unreadable balance buys nothing.
+		items.SaveCoins(100000);
+		Assert.False(trading.TryTradeItem(TradingBasicStuff.ItemId.CowboySkin2, TradingBasicStuff.TradeType.Coins));
+		PlayerPrefs.SetString("CCH", "");
+		Assert.False(trading.TryTradeItem(TradingBasicStuff.ItemId.GhostPotion, TradingBasicStuff.TradeType.Coins));
+		Assert.True(items.ReadPotions(ref count));
+		Assert.Equal(0, count);
+	}
+}
