@@ -298,13 +298,13 @@ public static class GameScene
 	/// <summary>
 	/// A corner, placed already facing the new way, so the player comes in along the tile's right
 	/// axis (side -1, left turn) or left axis (side 1, right turn). The turn area covers the last
-	/// metres before the corner; walls stand where running straight on or turning the wrong way
-	/// would hit; the tutorial trigger starts a little before the turn area.
+	/// 10 m before the corner, as the tutorial trigger does; walls stand where running straight
+	/// on or turning the wrong way would hit.
 	/// </summary>
 	static GameObject TurnTile(string name, float side, string turnTag)
 	{
 		GameObject tile = Prefab(name);
-		Volume("TurnArea", tile, turnTag, new Vector3(2.5f * side, 1f, 0f), new Vector3(9f, 2f, 4f));
+		Volume("TurnArea", tile, turnTag, new Vector3(4f * side, 1f, 0f), new Vector3(12f, 2f, 4f));
 		Wall(tile, new Vector3(-5.5f * side, 1.5f, 0f), new Vector3(1f, 3f, 10f));
 		Wall(tile, new Vector3(0f, 1.5f, -5.5f), new Vector3(10f, 3f, 1f));
 		GameObject area = Volume("TriggerArea", tile, "Tutorial", new Vector3(4f * side, 2f, 0f), Vector3.one);
@@ -319,7 +319,7 @@ public static class GameScene
 	static GameObject ChoiceTile()
 	{
 		GameObject tile = Prefab("PathTileChoice");
-		Volume("ChoiceArea", tile, "Choice", new Vector3(0f, 1f, -2.5f), new Vector3(4f, 2f, 9f));
+		Volume("ChoiceArea", tile, "Choice", new Vector3(0f, 1f, -4f), new Vector3(4f, 2f, 12f));
 		Wall(tile, new Vector3(0f, 1.5f, 5.5f), new Vector3(10f, 3f, 1f));
 		return tile;
 	}

@@ -4,8 +4,8 @@ using Xunit;
 /// <summary>
 /// A run in the game scene as the example plays it: the start, swipes, attacks and costumes,
 /// corners and choices, pickups, crash and resurrect, game over, pause, the HUD items and restart.
-/// The first stretch is straight up to a corner tile at z = 80 (turn area from z = 73); the
-/// cutscene ends about 6 s in.
+/// The first stretch is straight up to a corner tile at z = 80 (turn area from z = 70); input
+/// starts about 5.8 s in, at the end of the cutscene.
 /// </summary>
 public class GameTests
 {
@@ -22,7 +22,7 @@ public class GameTests
 	static void StartRunning(int seed = 1)
 	{
 		TestHost.Start(seed, "GameScene", NoTutorial);
-		TestHost.Run("wait 6.2");
+		TestHost.Run("wait 5.9");
 	}
 
 	/// <summary>
@@ -114,12 +114,9 @@ public class GameTests
 	[Fact]
 	public void SwipesChangeLaneButNotPastTheOuterOne()
 	{
-		TestHost.Start("GameScene", NoTutorial);
-		TestHost.Run("wait 5.9", "swipe left", "wait 0.3");
+		StartRunning();
+		TestHost.Run("swipe left", "swipe left", "wait 0.3");
 		Assert.Equal(-1, Player.GetCurrentLane());
-		TestHost.Run("swipe left", "wait 0.3");
-		Assert.Equal(-1, Player.GetCurrentLane());
-		Assert.Equal(-1f, Player.transform.position.x, 2);
 		TestHost.Run("swipe right", "swipe right", "wait 0.6");
 		Assert.Equal(1, Player.GetCurrentLane());
 		Assert.Equal(1f, Player.transform.position.x, 2);

@@ -50,11 +50,6 @@ public class MenuTests
 		return writer.ToString();
 	}
 
-	static string Output(params string[] commands)
-	{
-		return Output(() => TestHost.Run(commands));
-	}
-
 	static int Count(string text, string line)
 	{
 		return Regex.Matches(text, "^" + Regex.Escape(line) + "\r?$", RegexOptions.Multiline).Count;
@@ -66,7 +61,7 @@ public class MenuTests
 	static void Load(string scene)
 	{
 		Application.LoadLevel(scene);
-		EngineHost.Step(1f / 30f);
+		TestHost.Run("wait 0.034");
 	}
 
 	static string Texture(Material material)
@@ -84,7 +79,7 @@ public class MenuTests
 	{
 		TestHost.Start("MainMenuScene");
 		TestHost.Run("send Credits ActivateInScene");
-		string output = Output("key escape");
+		string output = TestHost.Capture("key escape");
 		Assert.False(TestHost.Active("Credits"));
 		Assert.False(ColliderOn("ButtonCloseCredits"));
 		AssertMenuButtonsOn(false);
@@ -99,11 +94,13 @@ public class MenuTests
 		Assert.Equal(0.25f, TestHost.Find("RootSprite").GetComponent<UISprite>().color.r);
 		AssertMenuButtonsOn(false);
 
-		output = Output("wait 0.5", "key escape");
+		// The yes button plays for 0.3 s, then the game quits.
+		output = TestHost.Capture("wait 0.5", "key escape", "wait 0.2");
 		Assert.Equal(1, Count(output, "audio: Play Button"));
-		Assert.True(TestHost.Find("ButtonQuitYes").GetComponent<Animation>().IsPlaying("QuitYes"));
+		Animation yes = TestHost.Find("ButtonQuitYes").GetComponent<Animation>();
+		Assert.True(yes.IsPlaying("QuitYes") && yes["QuitYes"].time > 0.1f);
 		Assert.False(EngineHost.QuitRequested);
-		TestHost.Run("wait 0.3");
+		TestHost.Run("wait 0.2");
 		Assert.True(EngineHost.QuitRequested);
 	}
 
@@ -112,7 +109,7 @@ public class MenuTests
 	{
 		TestHost.Start("MainMenuScene", "audioFxEnabled\tint\t0");
 		Assert.False(TestHost.Find("ButtonPlay").GetComponent<UIPlaySound>().enabled);
-		string output = Output("send Credits ActivateInScene", "key escape", "wait 1.1", "key escape", "key escape", "wait 0.3");
+		string output = TestHost.Capture("send Credits ActivateInScene", "key escape", "wait 1.1", "key escape", "key escape", "wait 0.3");
 		Assert.False(TestHost.Active("Credits"));
 		Assert.True(EngineHost.QuitRequested);
 		Assert.DoesNotContain("audio:", output);
@@ -176,7 +173,7 @@ public class MenuTests
 	public void StorePendingRipsTheSheetAndLoadsTheStore()
 	{
 		TestHost.Start("MainMenuScene");
-		string output = Output("send StoreSceneLauncher StoreScenePending");
+		string output = TestHost.Capture("send StoreSceneLauncher StoreScenePending");
 		Assert.Equal(1, Count(output, "audio: Play PaperRipSound"));
 		Assert.True(TestHost.Active("StoreSceneLauncher"));
 		TestHost.Run("wait 0.6");
@@ -201,21 +198,22 @@ public class MenuTests
 	public void CostumePreviewPlaysEachVariantOnce()
 	{
 		TestHost.Start("OptionsScene");
-		string output = Output("send OptionsControl ChangeToCowboyCostume1");
+		string output = TestHost.Capture("send OptionsControl ChangeToCowboyCostume1");
 		Assert.True(TestHost.Active("SallyCowboy"));
 		Assert.False(TestHost.Active("SallyNinja"));
 		Assert.True(TestHost.Active("CostumeCowboyFX(Clone)"));
 		Assert.Equal(1, Count(output, "audio: Play CostumeCowboy"));
-		Assert.Equal(0, Count(Output("send OptionsControl ChangeToCowboyCostume1"), "audio: Play CostumeCowboy"));
-		Assert.Equal(1, Count(Output("send OptionsControl ChangeToCowboyCostume2"), "audio: Play CostumeCowboy"));
+		Assert.Equal(0, Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume1"), "audio: Play CostumeCowboy"));
+		Assert.Equal(1, Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume2"), "audio: Play CostumeCowboy"));
+		Assert.Equal(1, Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume1"), "audio: Play CostumeCowboy"));
 
-		output = Output("send OptionsControl ChangeToNinjaCostume3");
+		output = TestHost.Capture("send OptionsControl ChangeToNinjaCostume3");
 		Assert.True(TestHost.Active("SallyNinja"));
 		Assert.False(TestHost.Active("SallyCowboy"));
 		Assert.True(TestHost.Active("CostumeNinjaFX(Clone)"));
 		Assert.Equal(1, Count(output, "audio: Play CostumeNinja"));
 
-		output = Output("send OptionsControl ChangeCostume");
+		output = TestHost.Capture("send OptionsControl ChangeCostume");
 		Assert.True(TestHost.Active("SallyCowboy"));
 		Assert.False(TestHost.Active("SallyNinja"));
 		Assert.DoesNotContain("audio:", output);
@@ -226,25 +224,28 @@ public class MenuTests
 		TestHost.Run("wait 0.6");
 		Assert.True(cowboy.IsPlaying("Idle"));
 		TestHost.Run("send OptionsControl ChangeCostume", "send OptionsControl AttackAnim");
-		Assert.True(TestHost.Find("SallyNinja").GetComponent<Animation>().IsPlaying("Attack"));
+		Animation ninja = TestHost.Find("SallyNinja").GetComponent<Animation>();
+		Assert.True(ninja.IsPlaying("Attack"));
+		TestHost.Run("wait 0.6");
+		Assert.True(ninja.IsPlaying("Idle"));
 	}
 
 	[Fact]
 	public void SoundAndMusicTogglesAreSavedAndHeard()
 	{
 		TestHost.Start("OptionsScene");
-		string output = Output("send OptionsControl ToggleFXEnabled");
+		string output = TestHost.Capture("send OptionsControl ToggleFXEnabled");
 		Assert.Equal(1, Count(output, "audio: volume SFX 0"));
 		Assert.True(TestHost.Active("TachadoFX"));
 		Assert.False(TestHost.Find("ButtonFX").GetComponent<UIPlaySound>().enabled);
 		Assert.Contains("audioFxEnabled\tint\t0", SavedFile());
 
-		output = Output("send OptionsControl ToggleMusicEnabled");
+		output = TestHost.Capture("send OptionsControl ToggleMusicEnabled");
 		Assert.Equal(1, Count(output, "audio: volume Music 0"));
 		Assert.True(TestHost.Active("TachadoMusic"));
 		Assert.Contains("audioMusicEnabled\tint\t0", SavedFile());
 
-		output = Output("send OptionsControl ToggleMusicEnabled", "send OptionsControl ToggleFXEnabled");
+		output = TestHost.Capture("send OptionsControl ToggleMusicEnabled", "send OptionsControl ToggleFXEnabled");
 		Assert.Equal(1, Count(output, "audio: volume Music 0.65"));
 		Assert.Equal(1, Count(output, "audio: volume SFX 1"));
 		Assert.False(TestHost.Active("TachadoMusic"));
@@ -308,11 +309,13 @@ public class MenuTests
 	{
 		TestHost.Start("OptionsScene");
 		TestHost.Run("send OptionsControl ChangeToCowboyCostume1");
-		string output = Output("key escape");
+		string output = TestHost.Capture("key escape");
 		Assert.True(TestHost.Active("SallyNinja"));
 		Assert.False(TestHost.Active("SallyCowboy"));
 		Assert.Equal(1, Count(output, "audio: Play CostumeNinja"));
 		Assert.False(ColliderOn("ButtonBack"));
+		Assert.True(TestHost.Find("Sally").GetComponent<Animation>()["OptionsSally"].speed < 0f);
+		Assert.True(TestHost.Find("OptionsPanel").GetComponent<Animation>()["SlideLeftClamp"].speed < 0f);
 		AnimationState camera = TestHost.Find("OptionsCamera").GetComponent<Animation>()["OptionsCamera"];
 		Assert.True(camera.speed < 0f);
 

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -56,25 +54,6 @@ public class StoreTests
 		{
 			Assert.Equal(usable, ColliderOn("ButtonBuy" + pack + "Foils"));
 		}
-	}
-
-	/// <summary>
-	/// Runs the commands and returns what they printed.
-	/// </summary>
-	static string Output(params string[] commands)
-	{
-		TextWriter old = Console.Out;
-		StringWriter writer = new StringWriter();
-		Console.SetOut(writer);
-		try
-		{
-			TestHost.Run(commands);
-		}
-		finally
-		{
-			Console.SetOut(old);
-		}
-		return writer.ToString();
 	}
 
 	static int Count(string text, string line)
@@ -218,7 +197,7 @@ public class StoreTests
 		Vim.SaveCoins(10000);
 		const string achievement = "play games: unlockAchievement YOUR_ACHIEVEMENT_ID";
 
-		string output = Output("send TradeChecker CheckSpeedReduction", "send TradeChecker FinalizePurchase");
+		string output = TestHost.Capture("send TradeChecker CheckSpeedReduction", "send TradeChecker FinalizePurchase");
 		Assert.True(TestHost.Active("QuestCompleteBanner"));
 		Assert.Equal("50 xp", TestHost.Label("QuestXpLabel"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Q3TC", 0));
@@ -227,7 +206,7 @@ public class StoreTests
 		TestHost.Run("key escape", "wait 3");
 		Assert.False(TestHost.Active("QuestCompleteBanner"));
 
-		output = Output("send TradeChecker CheckGhostPotion", "send TradeChecker FinalizePurchase", "key escape", "wait 1",
+		output = TestHost.Capture("send TradeChecker CheckGhostPotion", "send TradeChecker FinalizePurchase", "key escape", "wait 1",
 			"send TradeChecker CheckGhostPotion", "send TradeChecker FinalizePurchase");
 		Assert.Equal(4500, PlayerPrefs.GetInt("cspnt", 0));
 		Assert.Equal(1, Count(output, achievement));
@@ -292,7 +271,7 @@ public class StoreTests
 		AssertPacksUsable(false);
 
 		TestHost.Run("key escape", "wait 1");
-		string output = Output("send Billing Purchase20FoilCards", "wait 0.5");
+		string output = TestHost.Capture("send Billing Purchase20FoilCards", "wait 0.5");
 		Assert.Contains("Billing unsupported, cannot complete purchase.", output);
 		Assert.False(TestHost.Active("BillingPromptFailed"));
 		Assert.Equal("0 ", TestHost.Label("FoilsLabel"));
@@ -302,9 +281,9 @@ public class StoreTests
 	public void BackKeyLeadsToTheMainMenuAndTheStoreWorksOnTheNextVisit()
 	{
 		TestHost.Start("StoreScene");
-		string output = Output("key escape");
+		string output = TestHost.Capture("key escape");
 		Assert.False(TestHost.Active("MenuSceneLauncher"));
-		output += Output("wait 0.1");
+		output += TestHost.Capture("wait 0.1");
 		Assert.True(TestHost.Active("MenuSceneLauncher"));
 		Assert.Equal(1, Count(output, "audio: Play PaperRipSound"));
 		Assert.Equal(1, Count(output, "audio: Play Button"));
@@ -316,7 +295,7 @@ public class StoreTests
 		TestHost.Run("send StoreSceneLauncher StoreScenePending", "wait 0.8");
 		Assert.Equal("StoreScene", EngineHost.CurrentScene);
 		AssertPacksUsable(true);
-		output = Output("send Billing Purchase20FoilCards");
+		output = TestHost.Capture("send Billing Purchase20FoilCards");
 		Assert.Equal(1, Count(output, "Error purchasing. Error code: Purchase not paid: billing is not available here"));
 		Assert.True(TestHost.Active("BillingPromptFailed"));
 	}
@@ -327,7 +306,7 @@ public class StoreTests
 		TestHost.Start("StoreScene");
 		TestHost.Run("send TradeChecker CheckShield1", "wait 0.5");
 		Assert.True(TestHost.Active("PromptFailed"));
-		string output = Output("key escape", "wait 1");
+		string output = TestHost.Capture("key escape", "wait 1");
 		Assert.Equal("StoreScene", EngineHost.CurrentScene);
 		Assert.False(TestHost.Active("MenuSceneLauncher"));
 		Assert.False(TestHost.Active("PromptFailed"));
@@ -352,7 +331,7 @@ public class StoreTests
 	{
 		TestHost.Start("StoreScene", "audioFxEnabled\tint\t0");
 		TestHost.Run("send TradeChecker CheckShield1");
-		string output = Output("key escape", "wait 1", "key escape", "wait 1");
+		string output = TestHost.Capture("key escape", "wait 1", "key escape", "wait 1");
 		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
 		Assert.Equal(0, Count(output, "audio: Play Button"));
 		Assert.Equal(1, Count(output, "audio: Play PaperRipSound"));

@@ -12,6 +12,12 @@ using Xunit;
 public static class TestHost
 {
 	/// <summary>
+	/// What the scripts threw: the engine stand-in logs it to the error output and goes on, as
+	/// Unity does; a test fails on it at its next command.
+	/// </summary>
+	static readonly StringWriter errors = new StringWriter();
+
+	/// <summary>
 	/// A new progress file holding the given lines (key, type, value separated by tabs), then the
 	/// named scene built and its first frame run.
 	/// </summary>
@@ -30,11 +36,13 @@ public static class TestHost
 		string file = Path.Combine(folder, "playerprefs.txt");
 		File.WriteAllLines(file, prefsLines);
 		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", file);
+		Console.SetError(errors);
+		errors.GetStringBuilder().Clear();
 		EngineHost.Reset();
 		EngineHost.Seed(seed);
 		EngineHost.SceneLoader = Scenes.Build;
 		Scenes.Build(scene);
-		EngineHost.Step(1f / 30f);
+		Run("wait 0.034");
 	}
 
 	/// <summary>
@@ -45,6 +53,7 @@ public static class TestHost
 		foreach (string command in commands)
 		{
 			Program.Run(command.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+			Assert.True(errors.ToString().Length == 0, errors.ToString());
 		}
 	}
 

@@ -14,15 +14,17 @@ public class TutorialTests
 
 	/// <summary>
 	/// What a player does in each section, acting as soon as each message shows ("until NAME"
-	/// waits for the message NAME).
+	/// waits for the message NAME, "turn DIRECTION" swipes and waits for the turn to be taken). The
+	/// last prompt of section 4 asks for an attack inside the
+	/// corner's turn area, where only a turn is taken: the attack follows the slowed turn.
 	/// </summary>
 	static readonly string[][] Sections =
 	{
-		new[] { "until Tuto1_1", "wait 6", "swipe right" },
+		new[] { "until Tuto1_1", "swipe right" },
 		new[] { "until Tuto2_1", "swipe right", "wait 1.5", "swipe left", "until Tuto2_2", "wait 0.5", "swipe right" },
 		new[] { "until Tuto3_1", "swipe up", "wait 0.8", "swipe right", "until Tuto3_2", "swipe down", "until Tuto3_3", "wait 0.5", "swipe left" },
 		new[] { "until Tuto4_1", "send Player PressAttackButton", "until Tuto4_2", "send Player PressAttackButton", "until Tuto4_2",
-			"send Player PressAttackButton", "until Tuto4_2", "send Player PressAttackButton", "wait 0.3", "swipe left" },
+			"send Player PressAttackButton", "until Tuto4_2", "turn left", "send Player PressAttackButton" },
 		new[] { "until Tuto5_1", "send Player PressCostumeButton", "until Tuto5_2a", "send Player PressAttackButton", "until Tuto5_3a",
 			"send Player PressCostumeButton", "wait 1.8", "swipe left" },
 		new[] { "until Tuto6_1b", "send Player PressAttackButton", "until Tuto6_2b", "send Player PressCostumeButton", "wait 2", "swipe left" },
@@ -61,6 +63,15 @@ public class TutorialTests
 				if (line.StartsWith("until "))
 				{
 					Until(line.Substring(6));
+				}
+				else if (line.StartsWith("turn "))
+				{
+					Vector3 heading = PlayerControl.Instance.transform.forward;
+					TestHost.Run("swipe " + line.Substring(5));
+					for (int i = 0; i < 400 && PlayerControl.Instance.transform.forward == heading; i++)
+					{
+						TestHost.Run("wait 0.1");
+					}
 				}
 				else
 				{
@@ -102,6 +113,8 @@ public class TutorialTests
 		Assert.True(TestHost.Active("ButtonAttack"));
 		Assert.True(TestHost.Active("ButtonGlow(Clone)"));
 		Play(Sections[3], Sections[4], Sections[5], Sections[6]);
+		Assert.Equal("7", TestHost.Label("CoinsLabel"));
+		Assert.True(TestHost.Active("ShieldAura"));
 		Assert.Equal("1", Saved("TutorialFinished"));
 		Assert.False(TestHost.Active("GameOverHUD"));
 
@@ -120,13 +133,14 @@ public class TutorialTests
 	{
 		TestHost.Start("GameScene");
 		Until("Tuto1_1");
-		// A lane change is no turn: the turn message stays until the corner.
-		TestHost.Run("swipe right", "wait 6");
+		// A jump is no turn: the turn message stays until the turn.
+		TestHost.Run("swipe up", "wait 1");
 		Assert.True(Shown("Tuto1_1"));
 		TestHost.Run("swipe right");
 		Assert.False(Shown("Tuto1_1"));
 
 		// Off the centre lane the lane message only waits for its timer.
+		TestHost.Run("wait 1", "swipe right");
 		Until("Tuto2_1");
 		Vector3 before = PlayerPosition;
 		TestHost.Run("wait 1");

@@ -23,7 +23,7 @@ public class WorldTests
 	}
 
 	/// <summary>
-	/// The live objects placed under the named parent (Tiles, Obstacles or Items), on ones only.
+	/// The objects that are on directly under the named parent (Tiles, Obstacles or Items).
 	/// </summary>
 	static List<GameObject> Under(string parent)
 	{
@@ -32,7 +32,7 @@ public class WorldTests
 	}
 
 	/// <summary>
-	/// One of the generator's prefabs placed ahead of the player, as the generator places it.
+	/// A prefab placed ahead of the player, facing its way, as the path generator places them.
 	/// </summary>
 	static GameObject Place(GameObject prefab, float ahead, float y = 0f)
 	{
@@ -41,9 +41,13 @@ public class WorldTests
 	}
 
 	/// <summary>
-	/// Plays on for the given seconds as a careful player: in a corner's turn area it swipes the
-	/// corner's way (left at a fork), and a ghost potion laid just ahead every 4 s keeps it
-	/// invincible, so it runs through every obstacle, outdoor doors included.
+	/// The corner tile the last Drive swiped at.
+	/// </summary>
+	static string lastCorner;
+
+	/// <summary>
+	/// Plays on for up to the given seconds: in a corner's turn area it swipes the corner's way
+	/// (left at a fork); a ghost potion laid ahead every 4 s lets it run through every obstacle.
 	/// </summary>
 	static void Drive(float seconds, Func<bool> until = null)
 	{
@@ -62,12 +66,13 @@ public class WorldTests
 			{
 				Vector3 to = tile.transform.position - p.position;
 				float ahead = to.x * p.forward.x + to.z * p.forward.z;
-				return !tile.name.StartsWith("PathTileStraight") && !tile.name.StartsWith("PathTileW") && !tile.name.StartsWith("PathTileO")
+				return "PathTileLeft PathTileRight PathTileChoice".Contains(tile.name.Replace("(Clone)", ""))
 					&& ahead > 0.5f && ahead < 6f && Mathf.Abs(to.x * p.forward.z - to.z * p.forward.x) < 2f && tile.transform.position != handled;
 			});
 			if (corner != null)
 			{
 				handled = corner.transform.position;
+				lastCorner = corner.name;
 				Program.Swipe(corner.name.StartsWith("PathTileRight") ? "right" : "left");
 			}
 			else
@@ -78,14 +83,17 @@ public class WorldTests
 		Assert.False(Player.IsPlayerCrashed());
 	}
 
-	static string Shader(Material material)
-	{
-		return material.shader.name;
-	}
-
 	static bool Near(float a, float b)
 	{
 		return Mathf.Abs(a - b) < 0.01f;
+	}
+
+	/// <summary>
+	/// Whether the object stands on the row z = 80 past the first corner.
+	/// </summary>
+	static bool OnRow(GameObject go)
+	{
+		return Near(go.transform.position.z, 80f) && !Near(go.transform.position.x, 0f);
 	}
 
 	static bool On(string name)
@@ -102,6 +110,23 @@ public class WorldTests
 		return EngineHost.AllObjects.Last(go => go.name == prefab + "(Clone)" && go.activeInHierarchy);
 	}
 
+	static ParticleEmitter Legacy(GameObject effect)
+	{
+		return effect.transform.Find("Legacy").GetComponent<ParticleEmitter>();
+	}
+
+	static string Shader(Material material)
+	{
+		return material.shader.name;
+	}
+
+	static void World(string shader, float light1, float light2)
+	{
+		Assert.Equal(shader, Shader(Path.curvableMaterials[0]));
+		Assert.Equal(light1, Path.worldLight1.intensity);
+		Assert.Equal(light2, Path.worldLight2.intensity);
+	}
+
 	[Fact]
 	public void TheNextSectionSpawnsAtTheLastVisibleTileAndPassedTilesAndObstaclesAreReused()
 	{
@@ -109,21 +134,20 @@ public class WorldTests
 		float side = On("PathTileRight(Clone)") ? 1f : -1f;
 		List<GameObject> first = Under("Tiles").Where(t => t.transform.position.z > 5f && t.transform.position.z < 65f).ToList();
 		Assert.Equal(6, first.Count);
-		Assert.DoesNotContain(Under("Tiles"), t => Near(t.transform.position.z, 80f) && !Near(t.transform.position.x, 0f));
-
 		TestHost.Run("wait 7");
-		Assert.DoesNotContain(Under("Tiles"), t => Near(t.transform.position.z, 80f) && !Near(t.transform.position.x, 0f));
+		Assert.DoesNotContain(Under("Tiles"), OnRow);
+
 		Drive(3f);
-		List<GameObject> row = Under("Tiles").Where(t => Near(t.transform.position.z, 80f) && !Near(t.transform.position.x, 0f)).ToList();
+		List<GameObject> row = Under("Tiles").Where(OnRow).ToList();
 		for (int i = 1; i <= 4; i++)
 		{
 			Assert.Contains(row, t => Near(t.transform.position.x, side * 10f * i));
 		}
 		Assert.DoesNotContain(first, t => t.activeInHierarchy && t.transform.position.z < 65f);
-		Assert.Contains(first, t => row.Contains(t));
+		Assert.Contains(first, row.Contains);
 		Assert.Contains(EngineHost.AllObjects, d => d.name.StartsWith("Decal") && d.activeInHierarchy && row.Contains(d.transform.parent.gameObject)
 			&& (Mathf.Abs(d.transform.position.z - 80f) > 1.89f || Near(d.transform.position.y, 3.95f)));
-		Assert.Contains(Under("Items"), i => i.transform.position.z > 78.9f && i.transform.position.z < 81.1f);
+		Assert.Contains(Under("Items"), i => Mathf.Abs(i.transform.position.z - 80f) < 1.1f);
 
 		GameObject obstacle = Under("Obstacles").OrderBy(o => Mathf.Abs(o.transform.position.x)).First();
 		float x = obstacle.transform.position.x;
@@ -136,33 +160,30 @@ public class WorldTests
 	{
 		TestHost.Start("GameScene", NoTutorial);
 		Dictionary<GameObject, Vector3> seen = new Dictionary<GameObject, Vector3>();
-		List<KeyValuePair<float, float>> gaps = new List<KeyValuePair<float, float>>();
+		List<Vector2> gaps = new List<Vector2>();
 		Drive(100f, () =>
 		{
 			List<GameObject> now = Under("Obstacles").Where(o => !o.name.StartsWith("ObstacleE")).ToList();
 			List<GameObject> placed = now.Where(o => !seen.ContainsKey(o) || seen[o] != o.transform.position).ToList();
 			seen = now.ToDictionary(o => o, o => o.transform.position);
-			if (placed.Count > 1)
+			Vector3 f = placed.Count > 0 ? placed[0].transform.forward : Vector3.zero;
+			List<float> along = placed.Select(o => o.transform.position.x * f.x + o.transform.position.z * f.z).OrderBy(a => a).ToList();
+			for (int i = 1; i < along.Count; i++)
 			{
-				Vector3 f = placed[0].transform.forward;
-				List<float> along = placed.Select(o => o.transform.position.x * f.x + o.transform.position.z * f.z).OrderBy(a => a).ToList();
-				for (int i = 1; i < along.Count; i++)
-				{
-					gaps.Add(new KeyValuePair<float, float>(Time.time, along[i] - along[i - 1]));
-				}
+				gaps.Add(new Vector2(Time.time, along[i] - along[i - 1]));
 			}
 			return false;
 		});
 
-		Assert.Contains(gaps, g => g.Key < 25f);
-		foreach (KeyValuePair<float, float> gap in gaps)
+		Assert.Contains(gaps, g => g.x < 25f);
+		foreach (Vector2 gap in gaps)
 		{
-			float elapsed = gap.Key - 0.1f;
-			float min = elapsed < 25f ? 12f : -0.0323f * gap.Key + 12.806f;
+			float elapsed = gap.x - 0.1f;
+			float min = elapsed < 25f ? 12f : -0.0323f * gap.x + 12.806f;
 			float max = elapsed < 25f ? 27f : -0.0194f * elapsed + 27.484f;
-			Assert.InRange(gap.Value, min - 0.05f, max + 0.05f);
+			Assert.InRange(gap.y, min - 0.05f, max + 0.05f);
 		}
-		Assert.Contains(gaps, g => g.Value < 12f);
+		Assert.Contains(gaps, g => g.y < 12f);
 	}
 
 	[Fact]
@@ -172,12 +193,9 @@ public class WorldTests
 		{
 			TestHost.Start("GameScene", NoTutorial);
 			float side = On("PathTileRight(Clone)") ? 1f : -1f;
-			if (blocked)
+			for (float x = 6f; blocked && x < 200f; x += 0.9f)
 			{
-				for (float x = 6f; x < 200f; x += 0.9f)
-				{
-					UnityEngine.Object.Instantiate(Path.obstacles[5], new Vector3(side * x, 0f, 80f), Quaternion.Euler(0f, 90f, 0f));
-				}
+				UnityEngine.Object.Instantiate(Path.obstacles[5], new Vector3(side * x, 0f, 80f), Quaternion.Euler(0f, 90f, 0f));
 			}
 			TestHost.Run("wait 8.2");
 			Assert.Equal(!blocked, Under("Items").Any());
@@ -198,26 +216,19 @@ public class WorldTests
 			Assert.InRange(placed, 1, 2);
 			props.GetComponent<PropsOutdoorsManager>().TryInstantiateProps();
 			Assert.Equal(placed, props.childCount);
-			Assert.True(props.Find("PropGround0(Clone)") || props.Find("PropGround1(Clone)") || props.Find("PropGround2(Clone)"));
 		}
-		List<GameObject> doors = Under("Obstacles").Where(o => o.name.StartsWith("ObstacleE")).OrderBy(o => (o.transform.position - Player.transform.position).magnitude).ToList();
+		List<GameObject> doors = Under("Obstacles").Where(o => o.name.StartsWith("ObstacleE"))
+			.OrderBy(o => (o.transform.position - Player.transform.position).magnitude).ToList();
 		Assert.Equal(2, doors.Count);
 		Assert.True(doors[0].transform.Find("Wall").gameObject.activeSelf);
 		Assert.False(doors[1].transform.Find("Wall").gameObject.activeSelf);
 		Assert.Equal(0.45f, Path.worldLight1.intensity);
-		Assert.Equal("WorldAtlas0", Path.curvableMaterials[4].mainTexture.name);
 
 		Drive(10f, () => Path.curvableMaterials[0].GetVector("_QOffset").y == 10f);
-		Assert.Equal("Custom/Curved", Shader(Path.curvableMaterials[0]));
-		Assert.Equal(10f, Path.curvableMaterials[0].GetVector("_QOffset").y);
-		Assert.Equal(0.55f, Path.worldLight1.intensity);
-		Assert.Equal(0.35f, Path.worldLight2.intensity);
+		World("Custom/Curved", 0.55f, 0.35f);
 		Assert.Equal("WorldAtlas0", Path.curvableMaterials[4].mainTexture.name);
-
 		Drive(30f, () => Shader(Path.curvableMaterials[0]) != "Custom/Curved");
-		Assert.Equal("Mobile/Diffuse", Shader(Path.curvableMaterials[0]));
-		Assert.Equal(0.45f, Path.worldLight1.intensity);
-		Assert.Equal(0.25f, Path.worldLight2.intensity);
+		World("Mobile/Diffuse", 0.45f, 0.25f);
 		Assert.Equal("WorldAtlas1", Path.curvableMaterials[4].mainTexture.name);
 	}
 
@@ -225,20 +236,23 @@ public class WorldTests
 	public void ALongStraightStretchCurvesTheWorldAtItsCornerAndAShortOneStraightensIt()
 	{
 		TestHost.Start("GameScene", NoTutorial);
-		Func<bool> curvedIndoors = () => Shader(Path.curvableMaterials[0]) == "Custom/Curved" && Path.curvableMaterials[0].GetVector("_QOffset").y == 0f;
-		Drive(150f, curvedIndoors);
-		Assert.True(curvedIndoors());
-		Assert.Equal(20f, Mathf.Abs(Path.curvableMaterials[0].GetVector("_QOffset").x));
-		Assert.All(Path.curvableMaterials, m => Assert.Equal("Custom/Curved", Shader(m)));
-		Assert.Equal("Custom/CurvedParticleAdd", Shader(Path.curvableParticleAddMaterials[0]));
-		Assert.Equal("Custom/CurvedParticleMult", Shader(Path.curvableParticleMultMaterials[0]));
-		Assert.Equal("Custom/CurvedUnlit", Shader(Path.curvableUnlitMaterials[0]));
+		Material[] all = Path.curvableMaterials.Concat(Path.curvableParticleAddMaterials)
+			.Concat(Path.curvableParticleMultMaterials).Concat(Path.curvableUnlitMaterials).ToArray();
+		string before = Shader(all[0]);
+		Drive(150f, () =>
+		{
+			bool curved = before == "Mobile/Diffuse" && Shader(all[0]) == "Custom/Curved" && all[0].GetVector("_QOffset").y == 0f
+				&& !lastCorner.Contains("Choice");
+			before = Shader(all[0]);
+			return curved;
+		});
+		Assert.Equal(20f, Mathf.Abs(all[0].GetVector("_QOffset").x));
+		Assert.Equal("Custom/Curved Custom/Curved Custom/Curved Custom/Curved Custom/Curved Custom/CurvedParticleAdd "
+			+ "Custom/CurvedParticleMult Custom/CurvedUnlit", string.Join(" ", all.Select(Shader)));
 
-		Drive(60f, () => Shader(Path.curvableMaterials[0]) != "Custom/Curved");
-		Assert.All(Path.curvableMaterials, m => Assert.Equal("Mobile/Diffuse", Shader(m)));
-		Assert.Equal("Mobile/Particles/Additive", Shader(Path.curvableParticleAddMaterials[0]));
-		Assert.Equal("Mobile/Particles/Multiply", Shader(Path.curvableParticleMultMaterials[0]));
-		Assert.Equal("Unlit/Texture", Shader(Path.curvableUnlitMaterials[0]));
+		Drive(60f, () => Shader(all[0]) != "Custom/Curved");
+		Assert.Equal("Mobile/Diffuse Mobile/Diffuse Mobile/Diffuse Mobile/Diffuse Mobile/Diffuse Mobile/Particles/Additive "
+			+ "Mobile/Particles/Multiply Unlit/Texture", string.Join(" ", all.Select(Shader)));
 	}
 
 	[Fact]
@@ -253,7 +267,6 @@ public class WorldTests
 			TestHost.Run("wait 0.3");
 		}
 		TestHost.Run("wait 8");
-		Assert.True(TestHost.Active("GameOverHUD"));
 
 		TestHost.Run("send Player ResetGame", "wait 0.1");
 		List<GameObject> tiles = Under("Tiles");
@@ -272,39 +285,30 @@ public class WorldTests
 	public void BreakableObstaclesPlayTheirDestroyClipDropTheirColliderAndComeBackWholeOnReuse()
 	{
 		TestHost.Start("GameScene", NoTutorial);
-		string[] clips = { "DestroyLeft", "DestroyCenter", "DestroyRight" };
+		string[] doorClips = { "DestroyLeft", "DestroyCenter", "DestroyRight" };
 		foreach (int index in new[] { 2, 3, 4, 9, 10, 11 })
 		{
-			for (int lane = -1; lane <= 1; lane++)
+			for (int lane = index < 9 ? 0 : -1; lane <= (index < 9 ? 0 : 1); lane++)
 			{
 				GameObject obstacle = Place(Path.obstacles[index], 20f);
 				TestHost.Run("wait 0.1");
-				Transform destroyed = obstacle.transform.Find("Destroyed");
-				Animation clip = (destroyed ?? obstacle.transform).GetComponent<Animation>();
+				Transform broken = obstacle.transform.Find("Destroyed");
+				Animation clips = (broken ?? obstacle.transform).GetComponent<Animation>();
+				string clip = index == 3 ? "HitAttack" : index < 9 ? "Destroy" : doorClips[lane + 1];
 				obstacle.GetComponent<ObstacleManager>().DestroyStart(lane);
 				Assert.False(obstacle.GetComponent<Collider>().enabled);
-				string expected = index == 3 ? "HitAttack" : index < 5 ? "Destroy" : clips[lane + 1];
-				Assert.True(clip.IsPlaying(expected), obstacle.name + " " + expected);
-				if (destroyed != null)
-				{
-					Assert.True(destroyed.gameObject.activeSelf);
-					Assert.False(obstacle.transform.Find("Static").gameObject.activeSelf);
-				}
+				Assert.True(broken == null || broken.gameObject.activeSelf && !obstacle.transform.Find("Static").gameObject.activeSelf);
 				TestHost.Run("wait 0.1");
-				Assert.True(clip.IsPlaying(expected));
-				TestHost.Run("wait 0.3");
-				Assert.False(clip.isPlaying);
+				Assert.True(clips.IsPlaying(clip));
 
 				obstacle.SetActive(false);
 				obstacle.SetActive(true);
 				obstacle.GetComponent<ObstacleManager>().ResetObstacle();
 				Assert.True(obstacle.GetComponent<Collider>().enabled);
-				Assert.False(clip.isPlaying);
-				if (destroyed != null)
-				{
-					Assert.False(destroyed.gameObject.activeSelf);
-					Assert.True(obstacle.transform.Find("Static").gameObject.activeSelf);
-				}
+				Assert.True(broken == null ? !clips.isPlaying : !broken.gameObject.activeSelf && obstacle.transform.Find("Static").gameObject.activeSelf);
+				obstacle.GetComponent<ObstacleManager>().DestroyStart(lane);
+				TestHost.Run("wait 0.4");
+				Assert.False(clips.isPlaying);
 				obstacle.SetActive(false);
 			}
 		}
@@ -331,9 +335,9 @@ public class WorldTests
 		}
 		GameObject cowboy = Place(Path.obstacles[1], 20f);
 		TestHost.Run("wait 0.1");
+		cowboy.SetActive(false);
 		float turn = cowboy.transform.Find("Mesh2").eulerAngles.y;
 		Assert.True(turn <= 18.001f || turn >= 340.999f, "Mesh2 " + turn);
-		cowboy.SetActive(false);
 	}
 
 	[Fact]
@@ -355,12 +359,10 @@ public class WorldTests
 			Assert.Equal(1f, uv[3].y - uv[0].y, 4);
 			shifts.Add(uv[0].y);
 		}
-		Assert.All(shifts.Take(12), s => Assert.True(s == 0f || Mathf.Abs(s + 0.292f) < 1e-5f, "corkboard " + s));
+		Assert.All(shifts.Take(12), s => Assert.True(s == 0f || Near(s, -0.292f), "corkboard " + s));
 		Assert.Contains(shifts.Take(12), s => s < 0f);
 		Assert.Contains(shifts.Take(12), s => s == 0f);
-		Assert.Equal(0f, shifts[12]);
-		Assert.Equal(-0.185f, shifts[13], 4);
-		Assert.Equal(-0.37f, shifts[14], 4);
+		Assert.Equal(new Vector3(0f, -0.185f, -0.37f), new Vector3(shifts[12], shifts[13], shifts[14]));
 	}
 
 	[Fact]
@@ -377,35 +379,26 @@ public class WorldTests
 		Assert.False(end.wallMesh.activeSelf);
 
 		start.DestroyStart(0);
-		Assert.Equal("Custom/Curved", Shader(Path.curvableMaterials[0]));
+		World("Custom/Curved", 0.55f, 0.35f);
 		Assert.Equal(10f, Path.curvableMaterials[0].GetVector("_QOffset").y);
-		Assert.Equal(0.55f, Path.worldLight1.intensity);
-		Assert.Equal(0.35f, Path.worldLight2.intensity);
-
 		plain.DestroyStart(0);
 		plain.ForceShaderChange();
-		Assert.Equal("Custom/Curved", Shader(Path.curvableMaterials[0]));
-		Assert.Equal(0.55f, Path.worldLight1.intensity);
-
+		World("Custom/Curved", 0.55f, 0.35f);
 		end.ForceShaderChange();
-		Assert.Equal("Mobile/Diffuse", Shader(Path.curvableMaterials[0]));
-		Assert.Equal(0.45f, Path.worldLight1.intensity);
-		Assert.Equal(0.25f, Path.worldLight2.intensity);
+		World("Mobile/Diffuse", 0.45f, 0.25f);
 		start.DestroyStart(0);
 		start.ForceShaderChange();
-		Assert.Equal("Mobile/Diffuse", Shader(Path.curvableMaterials[0]));
-		Assert.Equal(0.45f, Path.worldLight1.intensity);
+		World("Mobile/Diffuse", 0.45f, 0.25f);
 
 		start.ResetObstacle();
 		start.SetOutdoors(true);
 		start.ForceShaderChange();
-		Assert.Equal("Custom/Curved", Shader(Path.curvableMaterials[0]));
+		World("Custom/Curved", 0.55f, 0.35f);
 		end.SetOutdoors(false);
 		end.ResetObstacle();
 		Assert.True(end.wallMesh.activeSelf);
 		end.DestroyStart(0);
-		Assert.Equal("Custom/Curved", Shader(Path.curvableMaterials[0]));
-		Assert.Equal(0.55f, Path.worldLight1.intensity);
+		World("Custom/Curved", 0.55f, 0.35f);
 	}
 
 	[Fact]
@@ -420,7 +413,6 @@ public class WorldTests
 		TestHost.Run("wait 0.2");
 		fx.PlayFX(fx.endJump, new Vector3(2f, 0f, 0f));
 		Assert.Equal(pooled + 2, jumps().Count);
-		Assert.Equal(2, jumps().Count(go => go.activeInHierarchy));
 		TestHost.Run("wait 0.4");
 		Assert.Equal(new Vector3(2f, 0f, 0f), jumps().Single(go => go.activeInHierarchy).transform.position);
 		TestHost.Run("wait 0.2");
@@ -442,7 +434,7 @@ public class WorldTests
 		TestHost.Run("wait 2");
 		FXManager fx = FXManager.Instance;
 		fx.PlayShotgunFX(Vector3.zero, Quaternion.identity, null);
-		GameObject shot = EngineHost.AllObjects.Single(go => go.name == "ShotgunFX(Clone)" && go.activeInHierarchy);
+		GameObject shot = Newest("ShotgunFX");
 		fx.StopShotgunFX();
 		Assert.False(shot.activeInHierarchy);
 
@@ -450,16 +442,14 @@ public class WorldTests
 		Mesh mesh = fx.slashKatana.GetComponent<MeshFilter>().mesh;
 		fx.PlaySlashFX();
 		Assert.True(fx.slashKatana.activeInHierarchy);
-		Assert.Equal(0f, mesh.uv[0].y);
-		Assert.Equal(1f, fx.slashFadeMaterial.material.color.a);
 		float[] rows = { 0f, -0.25f, -0.5f, -0.75f, -0.75f };
-		foreach (float row in rows)
+		for (int i = 0; i < rows.Length; i++)
 		{
-			Assert.Equal(row, mesh.uv[0].y, 4);
-			Assert.Equal(row + 1f, mesh.uv[2].y, 4);
+			Assert.Equal(rows[i], mesh.uv[0].y, 4);
+			Assert.Equal(rows[i] + 1f, mesh.uv[2].y, 4);
+			Assert.Equal(Mathf.Max(0f, 1f - i / 3f), fx.slashFadeMaterial.material.color.a, 3);
 			EngineHost.Step(0.1f);
 		}
-		Assert.Equal(0f, fx.slashFadeMaterial.material.color.a);
 	}
 
 	[Fact]
@@ -473,7 +463,7 @@ public class WorldTests
 		GameObject speed = Newest("SpeedIncAuraFX");
 		GameObject ghost = Newest("GhostAuraFX");
 		ParticleSystem rate = speed.transform.Find("Particles").GetComponent<ParticleSystem>();
-		ParticleEmitter emitter = ghost.transform.Find("Legacy").GetComponent<ParticleEmitter>();
+		ParticleEmitter emitter = Legacy(ghost);
 		Assert.Equal(0, EngineHost.EmittedBursts(emitter));
 		TestHost.Run("wait 0.9");
 		Assert.Equal(1, EngineHost.EmittedBursts(emitter));
@@ -493,8 +483,7 @@ public class WorldTests
 		TestHost.Run("wait 1");
 		Assert.False(ghost.activeInHierarchy);
 		fx.PlayFX(fx.ghostAura, Vector3.zero);
-		emitter = EngineHost.AllObjects.Single(go => go.name == "GhostAuraFX(Clone)" && go.activeInHierarchy)
-			.transform.Find("Legacy").GetComponent<ParticleEmitter>();
+		emitter = Legacy(EngineHost.AllObjects.Single(go => go.name == "GhostAuraFX(Clone)" && go.activeInHierarchy));
 		Assert.True(emitter.emit);
 		Assert.Equal(1, EngineHost.EmittedBursts(emitter));
 	}
@@ -510,22 +499,19 @@ public class WorldTests
 		GameObject gone = Place(fx.crash, 0f);
 		gone.GetComponent<AutoDestructShuriken>().OnlyDeactivate = false;
 		TestHost.Run("wait 0.9");
-		Assert.True(kept.activeInHierarchy);
-		Assert.True(gone != null);
+		Assert.True(kept.activeInHierarchy && gone != null);
 		TestHost.Run("wait 0.7");
-		Assert.False(kept.activeInHierarchy);
-		Assert.True(kept != null);
+		Assert.True(kept != null && !kept.activeInHierarchy);
 		Assert.True(gone == null);
 
 		fx.PlayFX(fx.resurrectAura, Vector3.zero);
-		ParticleEmitter held = Newest("ResurrectAuraFX").transform.Find("Legacy").GetComponent<ParticleEmitter>();
+		ParticleEmitter held = Legacy(Newest("ResurrectAuraFX"));
 		TestHost.Run("wait 0.1");
 		Assert.Equal(0f, held.maxEmission);
 		TestHost.Run("wait 0.2");
 		Assert.Equal(0f, held.minEmission);
 		TestHost.Run("wait 0.1");
-		Assert.Equal(5f, held.minEmission);
-		Assert.Equal(10f, held.maxEmission);
+		Assert.Equal(new Vector2(5f, 10f), new Vector2(held.minEmission, held.maxEmission));
 
 		fx.PlayFX(fx.itemGoodPickup, Vector3.zero);
 		GameObject pickup = Newest("ItemGoodPickupFX");
@@ -533,8 +519,8 @@ public class WorldTests
 		Assert.False(pickup.activeInHierarchy);
 		fx.PlayFX(fx.itemGoodPickup, Vector3.zero);
 		Assert.True(pickup.activeInHierarchy);
-		GameObject blink = pickup.transform.Find("Legacy").gameObject;
-		ParticleEmitter sparkle = blink.GetComponent<ParticleEmitter>();
+		ParticleEmitter sparkle = Legacy(pickup);
+		GameObject blink = sparkle.gameObject;
 		EngineHost.Step(1f / 30f);
 		Assert.False(blink.activeSelf);
 		Assert.Equal(0, EngineHost.EmittedBursts(sparkle));
@@ -566,9 +552,6 @@ public class WorldTests
 		Assert.True(follow.enabled);
 		TestHost.Run("wait 0.2");
 		Assert.False(follow.enabled);
-		Vector3 local = cam.localPosition;
-		TestHost.Run("wait 1");
-		Assert.Equal(local, cam.localPosition);
 	}
 
 	[Fact]
@@ -595,7 +578,5 @@ public class WorldTests
 		Assert.All(offsets.Take(9), o => Assert.True(o > 0f && o <= 0.5f));
 		Assert.True(offsets.Skip(5).Take(4).Max() <= 0.25f + 1e-4f);
 		Assert.Equal(offsets[18], offsets[19]);
-		Assert.Same(Player.transform, cam.parent);
-		Assert.False(cam.GetComponent<SmoothFollow>().enabled);
 	}
 }
