@@ -244,6 +244,7 @@ public static class GameScene
 		};
 		GameObject lockFx = Make("LockLaneFX", path.itemPrefabs[3]);
 		path.itemPrefabs[3].AddComponent<FxDeactivator>().fxObjects = new GameObject[] { lockFx };
+		path.itemPrefabs[3].AddComponent<ChildrenActivator>().children = new GameObject[] { lockFx };
 
 		path.indoorsDecals = new GameObject[12];
 		for (int i = 0; i < path.indoorsDecals.Length; i++)

@@ -224,7 +224,7 @@ public class WorldTests
 		Assert.False(doors[1].transform.Find("Wall").gameObject.activeSelf);
 		Assert.Equal(0.45f, Path.worldLight1.intensity);
 
-		Drive(10f, () => Path.curvableMaterials[0].GetVector("_QOffset").y == 10f);
+		Drive(10f, () => EngineHost.MaterialVector(Path.curvableMaterials[0], "_QOffset").y == 10f);
 		World("Custom/Curved", 0.55f, 0.35f);
 		Assert.Equal("WorldAtlas0", Path.curvableMaterials[4].mainTexture.name);
 		Drive(30f, () => Shader(Path.curvableMaterials[0]) != "Custom/Curved");
@@ -241,12 +241,12 @@ public class WorldTests
 		string before = Shader(all[0]);
 		Drive(150f, () =>
 		{
-			bool curved = before == "Mobile/Diffuse" && Shader(all[0]) == "Custom/Curved" && all[0].GetVector("_QOffset").y == 0f
+			bool curved = before == "Mobile/Diffuse" && Shader(all[0]) == "Custom/Curved" && EngineHost.MaterialVector(all[0], "_QOffset").y == 0f
 				&& !lastCorner.Contains("Choice");
 			before = Shader(all[0]);
 			return curved;
 		});
-		Assert.Equal(20f, Mathf.Abs(all[0].GetVector("_QOffset").x));
+		Assert.Equal(20f, Mathf.Abs(EngineHost.MaterialVector(all[0], "_QOffset").x));
 		Assert.Equal("Custom/Curved Custom/Curved Custom/Curved Custom/Curved Custom/Curved Custom/CurvedParticleAdd "
 			+ "Custom/CurvedParticleMult Custom/CurvedUnlit", string.Join(" ", all.Select(Shader)));
 
@@ -380,7 +380,7 @@ public class WorldTests
 
 		start.DestroyStart(0);
 		World("Custom/Curved", 0.55f, 0.35f);
-		Assert.Equal(10f, Path.curvableMaterials[0].GetVector("_QOffset").y);
+		Assert.Equal(10f, EngineHost.MaterialVector(Path.curvableMaterials[0], "_QOffset").y);
 		plain.DestroyStart(0);
 		plain.ForceShaderChange();
 		World("Custom/Curved", 0.55f, 0.35f);

@@ -25,7 +25,6 @@ namespace UnityEngine
 	public sealed class Time
 	{
 		internal static double now;
-		static double realNow;
 		static float scale = 1f;
 
 		public static float time => (float)now;
@@ -33,8 +32,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 
 		public static float unscaledDeltaTime { get; private set; }
-
-		public static float realtimeSinceStartup => (float)realNow;
 
 		public static float timeScale
 		{
@@ -45,7 +42,6 @@ namespace UnityEngine
 		internal static void Advance(float seconds)
 		{
 			unscaledDeltaTime = seconds;
-			realNow += seconds;
 			deltaTime = seconds * scale;
 			now += deltaTime;
 		}
@@ -53,7 +49,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			now = 0.0;
-			realNow = 0.0;
 			scale = 1f;
 			deltaTime = 0f;
 			unscaledDeltaTime = 0f;
@@ -65,11 +60,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.Out.WriteLine(message == null ? "Null" : message.ToString());
-		}
-
-		public static void LogWarning(object message)
-		{
-			Log(message);
 		}
 
 		public static void LogError(object message)

@@ -72,6 +72,12 @@ namespace UnityEngine
 			Random.Seed(seed);
 		}
 
+		// A vector property a script set on a material.
+		public static Vector4 MaterialVector(Material material, string propertyName)
+		{
+			return material.GetVector(propertyName);
+		}
+
 		// How many bursts a legacy emitter has emitted since its particles were last cleared.
 		public static int EmittedBursts(ParticleEmitter emitter)
 		{

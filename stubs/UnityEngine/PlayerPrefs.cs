@@ -49,16 +49,9 @@ namespace UnityEngine
 			Values[key] = value ?? "";
 		}
 
-		public static bool HasKey(string key) => Values.ContainsKey(key);
-
 		public static void DeleteKey(string key)
 		{
 			Values.Remove(key);
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
 		}
 
 		// Writes the whole map to a temporary file, then moves it over the old one.

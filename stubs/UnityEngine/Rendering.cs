@@ -82,7 +82,7 @@ namespace UnityEngine
 			vectors[propertyName] = vector;
 		}
 
-		public Vector4 GetVector(string propertyName) => vectors.TryGetValue(propertyName, out Vector4 v) ? v : Vector4.zero;
+		internal Vector4 GetVector(string propertyName) => vectors.TryGetValue(propertyName, out Vector4 v) ? v : Vector4.zero;
 
 		internal override void OnCloned()
 		{
