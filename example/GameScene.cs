@@ -485,13 +485,7 @@ public static class GameScene
 		BuildPauseMenu(pc, hud);
 		BuildGameOver(pc, quests, xp, hud);
 
-		pc.buttonSounds = new UIPlaySound[]
-		{
-			pc.pauseButton.GetComponent<UIPlaySound>(),
-			pc.buttonResurrect.GetComponent<UIPlaySound>(),
-			pc.hudShield1.GetComponent<UIPlaySound>(),
-			pc.hudItemL1.GetComponent<UIPlaySound>()
-		};
+		pc.buttonSounds = ButtonSounds.ToArray();
 	}
 
 	static GameObject TweenedButton(string name, GameObject hud)

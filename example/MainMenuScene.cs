@@ -2,17 +2,12 @@
 // (StartingAlpha) with its four buttons, the credits panel (off), the quit prompt (off) with its
 // yes animation, the back-key handler (InputMenu), the paper sheet that leads to the store
 // (StoreSceneLauncher, off) and the ninja's skin materials (SkinPickerMainMenu).
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class MainMenuScene
 {
-	static List<UIPlaySound> sounds;
-
 	public static void Build()
 	{
-		sounds = new List<UIPlaySound>();
-
 		// First, so that their Awake and Start come before the others' Start.
 		SceneKit.Add<ValuableItemsManager>("ValuableItemsManager");
 		AudioEnabledManager audio = SceneKit.Add<AudioEnabledManager>("AudioEnabledManager");
@@ -94,18 +89,16 @@ public static class MainMenuScene
 		skins.sn1 = SceneKit.Texture("SALLY_Ninja1_1");
 		skins.sn2 = SceneKit.Texture("SALLY_Ninja1_2");
 
-		audio.buttonSounds = sounds.ToArray();
+		audio.buttonSounds = SceneKit.ButtonSounds.ToArray();
 	}
 
 	/// <summary>
-	/// A menu button whose collider ButtonAutoDisabler can turn off; its click sound is one of
-	/// AudioEnabledManager's.
+	/// A menu button whose collider ButtonAutoDisabler can turn off.
 	/// </summary>
 	static ButtonFunctions Button(string name, GameObject parent)
 	{
 		ButtonFunctions bf = SceneKit.Button(name, parent);
 		bf.gameObject.AddComponent<ButtonAutoDisabler>();
-		sounds.Add(bf.GetComponent<UIPlaySound>());
 		return bf;
 	}
 }

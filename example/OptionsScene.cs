@@ -3,17 +3,12 @@
 // panel with the sound, music, costume, skin and back buttons and their strike-through marks,
 // the options controller (OptionsControl), the back-key handler (InputSoftkeysOptions) and the
 // skin picker with the four shared materials (SkinPickerOptions).
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class OptionsScene
 {
-	static List<UIPlaySound> sounds;
-
 	public static void Build()
 	{
-		sounds = new List<UIPlaySound>();
-
 		// First, so that their Awake and Start come before the others' Start.
 		SceneKit.Add<ValuableItemsManager>("ValuableItemsManager");
 		AudioEnabledManager audio = SceneKit.Add<AudioEnabledManager>("AudioEnabledManager");
@@ -40,17 +35,17 @@ public static class OptionsScene
 		// The panel that slides in, with the buttons.
 		GameObject panel = SceneKit.Make("OptionsPanel");
 		Animation panelAnim = SceneKit.Clips(panel, 0.5f, "SlideLeftClamp");
-		GameObject tachadoFX = SceneKit.Make("TachadoFX", Button("ButtonFX", panel).gameObject, false);
-		GameObject tachadoMusic = SceneKit.Make("TachadoMusic", Button("ButtonMusic", panel).gameObject, false);
-		Button("ButtonChangeCostume", panel);
-		Button("ButtonAttack", panel);
-		Button("ButtonCowboySkin1", panel);
-		ButtonFunctions sc2 = Button("ButtonCowboySkin2", panel);
-		ButtonFunctions sc3 = Button("ButtonCowboySkin3", panel);
-		Button("ButtonNinjaSkin1", panel);
-		ButtonFunctions sn2 = Button("ButtonNinjaSkin2", panel);
-		ButtonFunctions sn3 = Button("ButtonNinjaSkin3", panel);
-		ButtonFunctions back = Button("ButtonBack", panel);
+		GameObject tachadoFX = SceneKit.Make("TachadoFX", SceneKit.Button("ButtonFX", panel).gameObject, false);
+		GameObject tachadoMusic = SceneKit.Make("TachadoMusic", SceneKit.Button("ButtonMusic", panel).gameObject, false);
+		SceneKit.Button("ButtonChangeCostume", panel);
+		SceneKit.Button("ButtonAttack", panel);
+		SceneKit.Button("ButtonCowboySkin1", panel);
+		ButtonFunctions sc2 = SceneKit.Button("ButtonCowboySkin2", panel);
+		ButtonFunctions sc3 = SceneKit.Button("ButtonCowboySkin3", panel);
+		SceneKit.Button("ButtonNinjaSkin1", panel);
+		ButtonFunctions sn2 = SceneKit.Button("ButtonNinjaSkin2", panel);
+		ButtonFunctions sn3 = SceneKit.Button("ButtonNinjaSkin3", panel);
+		ButtonFunctions back = SceneKit.Button("ButtonBack", panel);
 		ButtonAutoDisabler backDisabler = back.gameObject.AddComponent<ButtonAutoDisabler>();
 
 		OptionsControl control = SceneKit.Add<OptionsControl>("OptionsControl");
@@ -84,7 +79,7 @@ public static class OptionsScene
 		skins.sn2 = sn2;
 		skins.sn3 = sn3;
 
-		audio.buttonSounds = sounds.ToArray();
+		audio.buttonSounds = SceneKit.ButtonSounds.ToArray();
 	}
 
 	/// <summary>
@@ -95,12 +90,5 @@ public static class OptionsScene
 		Animation anim = model.AddComponent<Animation>();
 		anim.AddClip("Idle", 1f, true);
 		return SceneKit.Clips(model, 0.5f, "Attack", "AttackStill");
-	}
-
-	static ButtonFunctions Button(string name, GameObject parent)
-	{
-		ButtonFunctions bf = SceneKit.Button(name, parent);
-		sounds.Add(bf.GetComponent<UIPlaySound>());
-		return bf;
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +7,11 @@ using UnityEngine;
 /// </summary>
 public static class SceneKit
 {
+	/// <summary>
+	/// The click sounds of the buttons made for the scene being built, for AudioEnabledManager.
+	/// </summary>
+	public static readonly List<UIPlaySound> ButtonSounds = new List<UIPlaySound>();
+
 	public static GameObject Make(string name, GameObject parent = null, bool active = true)
 	{
 		GameObject go = new GameObject(name);
@@ -54,7 +60,7 @@ public static class SceneKit
 		GameObject go = Make(name, parent, active);
 		go.AddComponent<UISprite>().spriteName = name;
 		Box(go, Vector3.zero, Vector3.one);
-		go.AddComponent<UIPlaySound>();
+		ButtonSounds.Add(go.AddComponent<UIPlaySound>());
 		return go.AddComponent<ButtonFunctions>();
 	}
 
@@ -136,6 +142,7 @@ public static class Scenes
 	public static void Build(string name)
 	{
 		EngineHost.BeginScene();
+		SceneKit.ButtonSounds.Clear();
 		switch (name)
 		{
 			case "GameScene": GameScene.Build(); break;

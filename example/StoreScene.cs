@@ -4,24 +4,19 @@
 // the dragger and its seven prompts, the foil-card side (BillingBasicStuff) with the coin and foil
 // labels, the five packs and its two prompts, the quest-complete banner, the scroll bar and the
 // paper sheet that leads back to the main menu (MenuSceneLauncher, off).
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class StoreScene
 {
-	static List<UIPlaySound> sounds;
-
 	public static void Build()
 	{
-		sounds = new List<UIPlaySound>();
-
 		// First, so that their Awake and Start come before the others' Start.
 		SceneKit.Add<ValuableItemsManager>("ValuableItemsManager");
 		AudioEnabledManager audio = SceneKit.Add<AudioEnabledManager>("AudioEnabledManager");
 		InputSoftkeysStore input = SceneKit.Add<InputSoftkeysStore>("InputSoftkeysStore");
 
 		GameObject ui = SceneKit.Make("StoreUI");
-		ButtonFunctions back = Button("ButtonBack", ui);
+		ButtonFunctions back = SceneKit.Button("ButtonBack", ui);
 
 		// The items, on the panel the dragger scrolls.
 		GameObject dragger = SceneKit.Make("StoreDragger", ui);
@@ -30,7 +25,7 @@ public static class StoreScene
 		ButtonFunctions[] itemButtons = new ButtonFunctions[items.Length];
 		for (int i = 0; i < items.Length; i++)
 		{
-			itemButtons[i] = Button("Button" + items[i], dragger);
+			itemButtons[i] = SceneKit.Button("Button" + items[i], dragger);
 		}
 
 		// The foil card packs with their prices (none known until the billing service gives them).
@@ -40,7 +35,7 @@ public static class StoreScene
 		ChangeLabelText[] priceCurrs = new ChangeLabelText[packs.Length];
 		for (int i = 0; i < packs.Length; i++)
 		{
-			packButtons[i] = Button("ButtonBuy" + packs[i] + "Foils", dragger);
+			packButtons[i] = SceneKit.Button("ButtonBuy" + packs[i] + "Foils", dragger);
 			priceNums[i] = SceneKit.Label("Price" + packs[i] + "Label", packButtons[i].gameObject);
 			priceCurrs[i] = SceneKit.Label("Currency" + packs[i] + "Label", packButtons[i].gameObject);
 		}
@@ -141,7 +136,7 @@ public static class StoreScene
 
 		input.launcher = launcher;
 		input.bf = back;
-		audio.buttonSounds = sounds.ToArray();
+		audio.buttonSounds = SceneKit.ButtonSounds.ToArray();
 	}
 
 	/// <summary>
@@ -152,17 +147,10 @@ public static class StoreScene
 		PromptAnim anim = SceneKit.Prompt(name, parent);
 		foreach (string button in buttons)
 		{
-			Button(button, anim.gameObject);
+			SceneKit.Button(button, anim.gameObject);
 		}
 		InputSoftkeysStorePrompt handler = anim.gameObject.AddComponent<InputSoftkeysStorePrompt>();
 		handler.anim = anim;
 		return handler;
-	}
-
-	static ButtonFunctions Button(string name, GameObject parent)
-	{
-		ButtonFunctions bf = SceneKit.Button(name, parent);
-		sounds.Add(bf.GetComponent<UIPlaySound>());
-		return bf;
 	}
 }
