@@ -429,6 +429,15 @@ public class GameTests
 	}
 
 	[Fact]
+	public void LeavingThePausedGameForTheMenuRunsTheMenuAtNormalSpeed()
+	{
+		StartRunning();
+		TestHost.Run("key escape", "send ButtonBackMenu LaunchMainMenuSceneNoLoading");
+		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
 	public void SavedItemsShowOnTheHudAndUsingOneSavesTheNewCount()
 	{
 		TestHost.Start("GameScene", NoTutorial);
