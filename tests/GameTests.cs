@@ -47,13 +47,6 @@ public class GameTests
 		return Place(PathGenerator.Instance.itemPrefabs[index], ahead);
 	}
 
-	static int Foils()
-	{
-		int foils = -1;
-		Assert.True(ValuableItemsManager.Instance.ReadFoilCards(ref foils));
-		return foils;
-	}
-
 	/// <summary>
 	/// Metres run over the next second.
 	/// </summary>
@@ -278,7 +271,7 @@ public class GameTests
 		Item(7, 9f);
 		TestHost.Run("wait 1");
 		Assert.Equal("5", TestHost.Label("CoinsLabel"));
-		Assert.Equal(1, Foils());
+		Assert.Equal(1, TestHost.Foils());
 
 		Item(4, 1.5f);
 		TestHost.Run("wait 0.3");
@@ -343,7 +336,7 @@ public class GameTests
 		TestHost.Run("send Player Resurrect", "wait 0.1");
 		Assert.False(Player.IsPlayerCrashed());
 		Assert.False(TestHost.Active("ResurrectHUD"));
-		Assert.Equal(7, Foils());
+		Assert.Equal(7, TestHost.Foils());
 		// Invincible for a second: the obstacle just hit is passed.
 		TestHost.Run("wait 0.8");
 		Assert.False(Player.IsPlayerCrashed());
@@ -356,7 +349,7 @@ public class GameTests
 		Assert.True(Player.IsPlayerCrashed());
 		Assert.True(TestHost.Active("PromptBuyFoils"));
 		Assert.False(TestHost.Find("ButtonResurrect").GetComponent<Collider>().enabled);
-		Assert.Equal(7, Foils());
+		Assert.Equal(7, TestHost.Foils());
 
 		// The bar runs down over 5 s to game over.
 		TestHost.Run("wait 4.5");

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -18,50 +17,12 @@ public class MenuTests
 		get { return ValuableItemsManager.Instance; }
 	}
 
-	static bool ColliderOn(string name)
-	{
-		return TestHost.Find(name).GetComponent<Collider>().enabled;
-	}
-
 	static void AssertMenuButtonsOn(bool on)
 	{
 		foreach (string button in MenuButtons)
 		{
-			Assert.Equal(on, ColliderOn(button));
+			Assert.Equal(on, TestHost.ColliderOn(button));
 		}
-	}
-
-	/// <summary>
-	/// Runs the action and returns what it printed.
-	/// </summary>
-	static string Output(Action action)
-	{
-		TextWriter old = Console.Out;
-		StringWriter writer = new StringWriter();
-		Console.SetOut(writer);
-		try
-		{
-			action();
-		}
-		finally
-		{
-			Console.SetOut(old);
-		}
-		return writer.ToString();
-	}
-
-	static int Count(string text, string line)
-	{
-		return Regex.Matches(text, "^" + Regex.Escape(line) + "\r?$", RegexOptions.Multiline).Count;
-	}
-
-	/// <summary>
-	/// The scene loaded again (as on a new visit) and its first frame run.
-	/// </summary>
-	static void Load(string scene)
-	{
-		Application.LoadLevel(scene);
-		TestHost.Run("wait 0.034");
 	}
 
 	static string Texture(Material material)
@@ -81,10 +42,10 @@ public class MenuTests
 		TestHost.Run("send Credits ActivateInScene");
 		string output = TestHost.Capture("key escape");
 		Assert.False(TestHost.Active("Credits"));
-		Assert.False(ColliderOn("ButtonCloseCredits"));
+		Assert.False(TestHost.ColliderOn("ButtonCloseCredits"));
 		AssertMenuButtonsOn(false);
-		Assert.Equal(1, Count(output, "audio: Play Button"));
-		Assert.Equal(1, Count(output, "audio: Play PageFlip"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play Button"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play PageFlip"));
 		TestHost.Run("wait 2.1");
 		AssertMenuButtonsOn(true);
 
@@ -96,7 +57,7 @@ public class MenuTests
 
 		// The yes button plays for 0.3 s, then the game quits.
 		output = TestHost.Capture("wait 0.5", "key escape", "wait 0.2");
-		Assert.Equal(1, Count(output, "audio: Play Button"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play Button"));
 		Animation yes = TestHost.Find("ButtonQuitYes").GetComponent<Animation>();
 		Assert.True(yes.IsPlaying("QuitYes") && yes["QuitYes"].time > 0.1f);
 		Assert.False(EngineHost.QuitRequested);
@@ -130,7 +91,7 @@ public class MenuTests
 		Assert.True(TestHost.Active("CreditsPage1"));
 		Assert.False(TestHost.Active("CreditsPage2"));
 		Assert.True(TestHost.Active("ButtonCloseCredits"));
-		Assert.True(ColliderOn("ButtonCloseCredits"));
+		Assert.True(TestHost.ColliderOn("ButtonCloseCredits"));
 
 		// Within a second of the last close the back key asks to quit instead.
 		TestHost.Run("key escape");
@@ -144,12 +105,12 @@ public class MenuTests
 		TestHost.Start("MainMenuScene");
 		Vim.SaveSkinSallyNinja(2);
 		Vim.SaveSkinSallyCowboy(1);
-		Load("MainMenuScene");
+		TestHost.Load("MainMenuScene");
 		SkinPickerMainMenu menu = TestHost.Find("SkinPickerMainMenu").GetComponent<SkinPickerMainMenu>();
 		Assert.Equal("SALLY_Ninja3_1", Texture(menu.SallyNinja1));
 		Assert.Equal("SALLY_Ninja3_2", Texture(menu.SallyNinja2));
 
-		Load("GameScene");
+		TestHost.Load("GameScene");
 		SkinPicker game = TestHost.Find("SkinPicker").GetComponent<SkinPicker>();
 		Assert.Equal("SALLY_Cowboy2_1", Texture(game.SallyCowboy1));
 		Assert.Equal("SALLY_Cowboy2_2", Texture(game.SallyCowboy2));
@@ -159,11 +120,11 @@ public class MenuTests
 		// A save changed by hand no longer matches its checksum: the first skins.
 		PlayerPrefs.SetInt("SkinSallyNinjaIndex", PlayerPrefs.GetInt("SkinSallyNinjaIndex") + 1);
 		PlayerPrefs.SetInt("SkinSallyCowboyIndex", PlayerPrefs.GetInt("SkinSallyCowboyIndex") + 1);
-		Load("GameScene");
+		TestHost.Load("GameScene");
 		game = TestHost.Find("SkinPicker").GetComponent<SkinPicker>();
 		Assert.Equal("SALLY_Cowboy1_1", Texture(game.SallyCowboy1));
 		Assert.Equal("SALLY_Ninja1_2", Texture(game.SallyNinja2));
-		Load("MainMenuScene");
+		TestHost.Load("MainMenuScene");
 		menu = TestHost.Find("SkinPickerMainMenu").GetComponent<SkinPickerMainMenu>();
 		Assert.Equal("SALLY_Ninja1_1", Texture(menu.SallyNinja1));
 		Assert.Equal("SALLY_Ninja1_2", Texture(menu.SallyNinja2));
@@ -174,7 +135,7 @@ public class MenuTests
 	{
 		TestHost.Start("MainMenuScene");
 		string output = TestHost.Capture("send StoreSceneLauncher StoreScenePending");
-		Assert.Equal(1, Count(output, "audio: Play PaperRipSound"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play PaperRipSound"));
 		Assert.True(TestHost.Active("StoreSceneLauncher"));
 		TestHost.Run("wait 0.6");
 		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
@@ -202,16 +163,16 @@ public class MenuTests
 		Assert.True(TestHost.Active("SallyCowboy"));
 		Assert.False(TestHost.Active("SallyNinja"));
 		Assert.True(TestHost.Active("CostumeCowboyFX(Clone)"));
-		Assert.Equal(1, Count(output, "audio: Play CostumeCowboy"));
-		Assert.Equal(0, Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume1"), "audio: Play CostumeCowboy"));
-		Assert.Equal(1, Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume2"), "audio: Play CostumeCowboy"));
-		Assert.Equal(1, Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume1"), "audio: Play CostumeCowboy"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play CostumeCowboy"));
+		Assert.Equal(0, TestHost.Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume1"), "audio: Play CostumeCowboy"));
+		Assert.Equal(1, TestHost.Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume2"), "audio: Play CostumeCowboy"));
+		Assert.Equal(1, TestHost.Count(TestHost.Capture("send OptionsControl ChangeToCowboyCostume1"), "audio: Play CostumeCowboy"));
 
 		output = TestHost.Capture("send OptionsControl ChangeToNinjaCostume3");
 		Assert.True(TestHost.Active("SallyNinja"));
 		Assert.False(TestHost.Active("SallyCowboy"));
 		Assert.True(TestHost.Active("CostumeNinjaFX(Clone)"));
-		Assert.Equal(1, Count(output, "audio: Play CostumeNinja"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play CostumeNinja"));
 
 		output = TestHost.Capture("send OptionsControl ChangeCostume");
 		Assert.True(TestHost.Active("SallyCowboy"));
@@ -235,19 +196,19 @@ public class MenuTests
 	{
 		TestHost.Start("OptionsScene");
 		string output = TestHost.Capture("send OptionsControl ToggleFXEnabled");
-		Assert.Equal(1, Count(output, "audio: volume SFX 0"));
+		Assert.Equal(1, TestHost.Count(output, "audio: volume SFX 0"));
 		Assert.True(TestHost.Active("TachadoFX"));
 		Assert.False(TestHost.Find("ButtonFX").GetComponent<UIPlaySound>().enabled);
 		Assert.Contains("audioFxEnabled\tint\t0", SavedFile());
 
 		output = TestHost.Capture("send OptionsControl ToggleMusicEnabled");
-		Assert.Equal(1, Count(output, "audio: volume Music 0"));
+		Assert.Equal(1, TestHost.Count(output, "audio: volume Music 0"));
 		Assert.True(TestHost.Active("TachadoMusic"));
 		Assert.Contains("audioMusicEnabled\tint\t0", SavedFile());
 
 		output = TestHost.Capture("send OptionsControl ToggleMusicEnabled", "send OptionsControl ToggleFXEnabled");
-		Assert.Equal(1, Count(output, "audio: volume Music 0.65"));
-		Assert.Equal(1, Count(output, "audio: volume SFX 1"));
+		Assert.Equal(1, TestHost.Count(output, "audio: volume Music 0.65"));
+		Assert.Equal(1, TestHost.Count(output, "audio: volume SFX 1"));
 		Assert.False(TestHost.Active("TachadoMusic"));
 		Assert.False(TestHost.Active("TachadoFX"));
 		Assert.True(TestHost.Find("ButtonMusic").GetComponent<UIPlaySound>().enabled);
@@ -256,15 +217,15 @@ public class MenuTests
 
 		// Both off again: the game scene starts silent.
 		TestHost.Run("send OptionsControl ToggleMusicEnabled", "send OptionsControl ToggleFXEnabled");
-		output = Output(() => Load("GameScene"));
-		Assert.Equal(1, Count(output, "audio: volume SFX 0"));
-		Assert.Equal(1, Count(output, "audio: volume Music 0"));
+		output = TestHost.Capture(() => TestHost.Load("GameScene"));
+		Assert.Equal(1, TestHost.Count(output, "audio: volume SFX 0"));
+		Assert.Equal(1, TestHost.Count(output, "audio: volume Music 0"));
 	}
 
 	[Fact]
 	public void OptionsStartWithTheSavedSettingsOff()
 	{
-		string output = Output(() => TestHost.Start("OptionsScene", "audioFxEnabled\tint\t0", "audioMusicEnabled\tint\t0"));
+		string output = TestHost.Capture(() => TestHost.Start("OptionsScene", "audioFxEnabled\tint\t0", "audioMusicEnabled\tint\t0"));
 		Assert.True(TestHost.Active("TachadoFX"));
 		Assert.True(TestHost.Active("TachadoMusic"));
 		Assert.False(TestHost.Find("ButtonFX").GetComponent<UIPlaySound>().enabled);
@@ -276,9 +237,9 @@ public class MenuTests
 	{
 		TestHost.Start("OptionsScene");
 		SkinPickerOptions skins = TestHost.Find("SkinPickerOptions").GetComponent<SkinPickerOptions>();
-		Assert.True(ColliderOn("ButtonCowboySkin1"));
-		Assert.False(ColliderOn("ButtonCowboySkin3"));
-		Assert.False(ColliderOn("ButtonNinjaSkin2"));
+		Assert.True(TestHost.ColliderOn("ButtonCowboySkin1"));
+		Assert.False(TestHost.ColliderOn("ButtonCowboySkin3"));
+		Assert.False(TestHost.ColliderOn("ButtonNinjaSkin2"));
 		Assert.NotEqual(Color.white, TestHost.Find("ButtonNinjaSkin2").GetComponent<UISprite>().color);
 		TestHost.Run("send SkinPickerOptions ApplyCowboySkin3");
 		Assert.Equal("SALLY_Cowboy1_1", Texture(skins.SallyCowboy1));
@@ -288,17 +249,17 @@ public class MenuTests
 
 		Vim.SaveAvailableSkinSC3(true);
 		Vim.SaveAvailableSkinSN2(true);
-		Load("OptionsScene");
+		TestHost.Load("OptionsScene");
 		skins = TestHost.Find("SkinPickerOptions").GetComponent<SkinPickerOptions>();
-		Assert.True(ColliderOn("ButtonCowboySkin3"));
-		Assert.True(ColliderOn("ButtonNinjaSkin2"));
-		Assert.False(ColliderOn("ButtonCowboySkin2"));
+		Assert.True(TestHost.ColliderOn("ButtonCowboySkin3"));
+		Assert.True(TestHost.ColliderOn("ButtonNinjaSkin2"));
+		Assert.False(TestHost.ColliderOn("ButtonCowboySkin2"));
 		TestHost.Run("send SkinPickerOptions ApplyCowboySkin3", "send SkinPickerOptions ApplyNinjaSkin2");
 		Assert.Equal("SALLY_Cowboy4_1", Texture(skins.SallyCowboy1));
 		Assert.Equal("SALLY_Ninja2_2", Texture(skins.SallyNinja2));
 
 		// The choice is saved: the next visit starts with it.
-		Load("OptionsScene");
+		TestHost.Load("OptionsScene");
 		skins = TestHost.Find("SkinPickerOptions").GetComponent<SkinPickerOptions>();
 		Assert.Equal("SALLY_Cowboy4_2", Texture(skins.SallyCowboy2));
 		Assert.Equal("SALLY_Ninja2_1", Texture(skins.SallyNinja1));
@@ -312,8 +273,8 @@ public class MenuTests
 		string output = TestHost.Capture("key escape");
 		Assert.True(TestHost.Active("SallyNinja"));
 		Assert.False(TestHost.Active("SallyCowboy"));
-		Assert.Equal(1, Count(output, "audio: Play CostumeNinja"));
-		Assert.False(ColliderOn("ButtonBack"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play CostumeNinja"));
+		Assert.False(TestHost.ColliderOn("ButtonBack"));
 		Assert.True(TestHost.Find("Sally").GetComponent<Animation>()["OptionsSally"].speed < 0f);
 		Assert.True(TestHost.Find("OptionsPanel").GetComponent<Animation>()["SlideLeftClamp"].speed < 0f);
 		AnimationState camera = TestHost.Find("OptionsCamera").GetComponent<Animation>()["OptionsCamera"];

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -40,19 +39,6 @@ public class QuestTests
 		return lines.ToArray();
 	}
 
-	static string Saved(string key)
-	{
-		foreach (string line in File.ReadAllLines(Environment.GetEnvironmentVariable("PLAYERPREFS_FILE")))
-		{
-			string[] parts = line.Split('\t');
-			if (parts[0] == key)
-			{
-				return parts[2];
-			}
-		}
-		return null;
-	}
-
 	static bool Stamped(string stamp)
 	{
 		return TestHost.Find(stamp).GetComponent<UISprite>().enabled;
@@ -75,27 +61,27 @@ public class QuestTests
 	public void FirstRunAfterTheTutorialDrawsARunADestroyAndAMiscQuest()
 	{
 		TestHost.Start("GameScene", NoTutorial);
-		Assert.Equal("1", Saved("cl"));
-		Assert.Equal("100", Saved("xptb"));
+		Assert.Equal("1", TestHost.Saved("cl"));
+		Assert.Equal("100", TestHost.Saved("xptb"));
 		Assert.Equal("1", TestHost.Label("LevelLabel"));
 		Assert.Equal("100", TestHost.Label("XpToNextLevel"));
-		Assert.Contains(Saved("Q1"), new[] { "1", "2" });
-		Assert.Equal(Saved("Q1") == "1" ? "Run a total of 700 meters" : "Reach 300 meters in a single run", Saved("Q1T"));
-		Assert.Equal(Saved("Q1") == "1" ? "700" : "300", Saved("Q1O"));
-		Assert.InRange(int.Parse(Saved("Q2")), 1, 8);
-		Assert.InRange(int.Parse(Saved("Q3")), 1, 7);
+		Assert.Contains(TestHost.Saved("Q1"), new[] { "1", "2" });
+		Assert.Equal(TestHost.Saved("Q1") == "1" ? "Run a total of 700 meters" : "Reach 300 meters in a single run", TestHost.Saved("Q1T"));
+		Assert.Equal(TestHost.Saved("Q1") == "1" ? "700" : "300", TestHost.Saved("Q1O"));
+		Assert.InRange(int.Parse(TestHost.Saved("Q2")), 1, 8);
+		Assert.InRange(int.Parse(TestHost.Saved("Q3")), 1, 7);
 		for (int n = 1; n <= 3; n++)
 		{
-			Assert.Equal(Saved("Q" + n + "T"), TestHost.Label("Quest" + n + "Title"));
-			Assert.InRange(int.Parse(Saved("Q" + n + "X")), 60, 66);
-			Assert.Equal(Saved("Q" + n + "X") + " xp", TestHost.Label("Quest" + n + "Xp"));
+			Assert.Equal(TestHost.Saved("Q" + n + "T"), TestHost.Label("Quest" + n + "Title"));
+			Assert.InRange(int.Parse(TestHost.Saved("Q" + n + "X")), 60, 66);
+			Assert.Equal(TestHost.Saved("Q" + n + "X") + " xp", TestHost.Label("Quest" + n + "Xp"));
 		}
 
 		TestHost.Run("wait 7", "key escape");
-		Assert.StartsWith(Saved("Q1T"), TestHost.Label("PauseQuest1"));
-		Assert.StartsWith(Saved("Q2T"), TestHost.Label("PauseQuest2"));
-		Assert.Equal(Saved("Q3T"), TestHost.Label("PauseQuest3"));
-		Assert.Equal(Saved("Q1X") + " xp", TestHost.Label("PauseQuest1Xp"));
+		Assert.StartsWith(TestHost.Saved("Q1T"), TestHost.Label("PauseQuest1"));
+		Assert.StartsWith(TestHost.Saved("Q2T"), TestHost.Label("PauseQuest2"));
+		Assert.Equal(TestHost.Saved("Q3T"), TestHost.Label("PauseQuest3"));
+		Assert.Equal(TestHost.Saved("Q1X") + " xp", TestHost.Label("PauseQuest1Xp"));
 		Assert.False(TestHost.Active("PauseQuest1Stamp"));
 	}
 
@@ -110,9 +96,9 @@ public class QuestTests
 		TestHost.Run("wait 7");
 		Assert.True(TestHost.Active("QuestCompleteBanner"));
 		Assert.Equal("50 xp", TestHost.Label("QuestCompleteXp"));
-		Assert.Null(Saved("Q1"));
-		Assert.Null(Saved("Q1O"));
-		Assert.Equal("1", Saved("Q2"));
+		Assert.Null(TestHost.Saved("Q1"));
+		Assert.Null(TestHost.Saved("Q1O"));
+		Assert.Equal("1", TestHost.Saved("Q2"));
 
 		CrashAndShowResults();
 		Assert.False(TestHost.Active("QuestCompleteBanner"));
@@ -142,17 +128,17 @@ public class QuestTests
 		Assert.Equal("Destroy 3 of any kind of breakable obstacle in a single run", TestHost.Label("PauseQuest2"));
 		TestHost.Run("send Player PauseToggle");
 		CrashAndShowResults();
-		int total = int.Parse(Saved("QDistance"));
+		int total = int.Parse(TestHost.Saved("QDistance"));
 		Assert.InRange(total, 670, 699);
 		Assert.Equal("Run a total of 700 meters (" + total + "/700)", TestHost.Label("Quest1Title"));
 		Assert.Equal("Destroy 3 of any kind of breakable obstacle in a single run", TestHost.Label("Quest2Title"));
-		Assert.Equal("2", Saved("Q2"));
-		Assert.Equal("4", Saved("Q3"));
+		Assert.Equal("2", TestHost.Saved("Q2"));
+		Assert.Equal("4", TestHost.Saved("Q3"));
 
 		TestHost.Run("send Player ResetGame", "wait 3.5");
 		Assert.True(TestHost.Active("QuestCompleteBanner"));
 		Assert.Equal("Run a total of 700 meters (700/700)", TestHost.Label("Quest1Title"));
-		Assert.Null(Saved("Q1O"));
+		Assert.Null(TestHost.Saved("Q1O"));
 	}
 
 	[Fact]
@@ -166,7 +152,7 @@ public class QuestTests
 		CrashAndShowResults();
 		Assert.Equal("Reach 60 meters in a single run", TestHost.Label("Quest1Title"));
 		Assert.True(Stamped("Quest2Stamp"));
-		Assert.NotEqual("Reach 60 meters in a single run", Saved("Q1T"));
+		Assert.NotEqual("Reach 60 meters in a single run", TestHost.Saved("Q1T"));
 
 		TestHost.Run("wait 1.7");
 		Assert.True(TestHost.Find("QuestCard1").animation.IsPlaying("QuestExit"));
@@ -175,7 +161,7 @@ public class QuestTests
 		Assert.True(TestHost.Find("QuestCard1").animation.IsPlaying("QuestEnter"));
 		for (int n = 1; n <= 3; n++)
 		{
-			Assert.Equal(Saved("Q" + n + "T"), TestHost.Label("Quest" + n + "Title"));
+			Assert.Equal(TestHost.Saved("Q" + n + "T"), TestHost.Label("Quest" + n + "Title"));
 			Assert.False(Stamped("Quest" + n + "Stamp"));
 		}
 	}
@@ -188,9 +174,9 @@ public class QuestTests
 			3, 6, "Destroy a total of 6 lockers",
 			7, 1, "Trade your cards for something in the store",
 			"Q3TC\tint\t1"));
-		Assert.Null(Saved("Q3"));
-		Assert.Null(Saved("Q3TC"));
-		Assert.Equal("62", Saved("cxp"));
+		Assert.Null(TestHost.Saved("Q3"));
+		Assert.Null(TestHost.Saved("Q3TC"));
+		Assert.Equal("62", TestHost.Saved("cxp"));
 		Assert.Equal("Trade your cards for something in the store", TestHost.Label("Quest3Title"));
 		TestHost.Run("wait 7", "key escape");
 		Assert.True(TestHost.Active("PauseQuest3Stamp"));
@@ -234,11 +220,11 @@ public class QuestTests
 			QuestManager.Instance.AssignQuestMisc();
 			foreach (string n in new[] { "Q1", "Q2", "Q3" })
 			{
-				string key = n + " " + Saved(n);
-				Assert.Equal(level49[key], Saved(n + "T"));
-				string number = Regex.Match(Saved(n + "T"), @"\d+").Value;
-				Assert.Equal(number.Length > 0 ? number : "1", Saved(n + "O"));
-				Assert.InRange(int.Parse(Saved(n + "X")), 1543, 1698);
+				string key = n + " " + TestHost.Saved(n);
+				Assert.Equal(level49[key], TestHost.Saved(n + "T"));
+				string number = Regex.Match(TestHost.Saved(n + "T"), @"\d+").Value;
+				Assert.Equal(number.Length > 0 ? number : "1", TestHost.Saved(n + "O"));
+				Assert.InRange(int.Parse(TestHost.Saved(n + "X")), 1543, 1698);
 				seen.Add(key);
 			}
 		}
@@ -246,8 +232,8 @@ public class QuestTests
 
 		// Level 50 starts the difficulty over at level 1.
 		TestHost.Start("GameScene", NoTutorial, "firstTimeQuests\tint\t1", "cl\tint\t50", "cxp\tint\t0", "xptb\tint\t100");
-		Assert.Equal(Saved("Q1") == "1" ? "700" : "300", Saved("Q1O"));
-		Assert.InRange(int.Parse(Saved("Q1X")), 60, 66);
+		Assert.Equal(TestHost.Saved("Q1") == "1" ? "700" : "300", TestHost.Saved("Q1O"));
+		Assert.InRange(int.Parse(TestHost.Saved("Q1X")), 60, 66);
 	}
 
 	[Fact]
@@ -258,9 +244,9 @@ public class QuestTests
 			1, 8, "Destroy a total of 8 of any kind of breakable obstacle",
 			3, 40, "Collect a total of 40 trading cards"));
 		TestHost.Run("wait 7");
-		Assert.Equal("2", Saved("cl"));
-		Assert.Equal("40", Saved("cxp"));
-		Assert.Equal("110", Saved("xptb"));
+		Assert.Equal("2", TestHost.Saved("cl"));
+		Assert.Equal("40", TestHost.Saved("cxp"));
+		Assert.Equal("110", TestHost.Saved("xptb"));
 		CrashAndShowResults();
 		Assert.Equal("1", TestHost.Label("LevelLabel"));
 		Assert.Equal("10", TestHost.Label("XpToNextLevel"));
@@ -298,8 +284,8 @@ public class QuestTests
 		Assert.Equal("4", TestHost.Label("LevelLabel"));
 		Assert.Equal("124", TestHost.Label("XpToNextLevel"));
 		Assert.True(TestHost.Active("ButtonTweet"));
-		Assert.Equal("9", Saved("cxp"));
-		Assert.Equal("133", Saved("xptb"));
+		Assert.Equal("9", TestHost.Saved("cxp"));
+		Assert.Equal("133", TestHost.Saved("xptb"));
 		TestHost.Run("wait 10");
 		Assert.Equal("4", TestHost.Label("LevelLabel"));
 		Assert.Equal("124", TestHost.Label("XpToNextLevel"));
@@ -314,16 +300,16 @@ public class QuestTests
 			0, 0, "Find a treasure!"));
 		TestHost.Run("wait 7");
 		CrashAndShowResults();
-		Assert.Equal(Saved("Q1") == "1" ? "700" : "300", Saved("Q1O"));
+		Assert.Equal(TestHost.Saved("Q1") == "1" ? "700" : "300", TestHost.Saved("Q1O"));
 		TestHost.Run("wait 3");
 		Assert.True(TestHost.Active("PromptLevelMax"));
 		Assert.StartsWith("You reached level 50,", TestHost.Label("LevelMaxText"));
 		Assert.Equal("50", TestHost.Label("LevelLabel"));
 		Assert.Equal("100", TestHost.Label("XpToNextLevel"));
 		Assert.False(TestHost.Find("ButtonPlayAgain").GetComponent<Collider>().enabled);
-		Assert.Equal("50", Saved("cl"));
-		Assert.Equal("0", Saved("cxp"));
-		Assert.Equal("100", Saved("xptb"));
-		Assert.Equal("1", Saved("lvRstdT"));
+		Assert.Equal("50", TestHost.Saved("cl"));
+		Assert.Equal("0", TestHost.Saved("cxp"));
+		Assert.Equal("100", TestHost.Saved("xptb"));
+		Assert.Equal("1", TestHost.Saved("lvRstdT"));
 	}
 }

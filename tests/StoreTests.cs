@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -17,25 +16,6 @@ public class StoreTests
 		get { return ValuableItemsManager.Instance; }
 	}
 
-	static int Coins()
-	{
-		int n = -1;
-		Assert.True(Vim.ReadCoins(ref n));
-		return n;
-	}
-
-	static int Foils()
-	{
-		int n = -1;
-		Assert.True(Vim.ReadFoilCards(ref n));
-		return n;
-	}
-
-	static bool ColliderOn(string name)
-	{
-		return TestHost.Find(name).GetComponent<Collider>().enabled;
-	}
-
 	/// <summary>
 	/// The item buttons and the dragger: all locked or all usable.
 	/// </summary>
@@ -43,31 +23,17 @@ public class StoreTests
 	{
 		foreach (string item in Items)
 		{
-			Assert.Equal(!locked, ColliderOn("Button" + item));
+			Assert.Equal(!locked, TestHost.ColliderOn("Button" + item));
 		}
-		Assert.Equal(!locked, ColliderOn("StoreDragger"));
+		Assert.Equal(!locked, TestHost.ColliderOn("StoreDragger"));
 	}
 
 	static void AssertPacksUsable(bool usable)
 	{
 		foreach (int pack in Packs)
 		{
-			Assert.Equal(usable, ColliderOn("ButtonBuy" + pack + "Foils"));
+			Assert.Equal(usable, TestHost.ColliderOn("ButtonBuy" + pack + "Foils"));
 		}
-	}
-
-	static int Count(string text, string line)
-	{
-		return Regex.Matches(text, "^" + Regex.Escape(line) + "\r?$", RegexOptions.Multiline).Count;
-	}
-
-	/// <summary>
-	/// The store again, as on a new visit: its labels show the balances saved meanwhile.
-	/// </summary>
-	static void Reload()
-	{
-		Application.LoadLevel("StoreScene");
-		TestHost.Run("wait 0.1");
 	}
 
 	[Fact]
@@ -97,7 +63,7 @@ public class StoreTests
 		Assert.True(Vim.ReadShields1(ref shields));
 		Assert.Equal(1, shields);
 
-		Reload();
+		TestHost.Load("StoreScene");
 		Assert.Equal("4200 ", TestHost.Label("CoinsLabel"));
 		Assert.Equal("100 ", TestHost.Label("FoilsLabel"));
 	}
@@ -120,7 +86,7 @@ public class StoreTests
 		AssertItemsLocked(false);
 		TestHost.Run("send TradeChecker FinalizePurchase");
 		Assert.True(TestHost.Active("PromptError"));
-		Assert.Equal(1000, Coins());
+		Assert.Equal(1000, TestHost.Coins());
 		TestHost.Run("key escape", "wait 1");
 
 		// Foils only: the foils confirmation, and the skin becomes available.
@@ -134,7 +100,7 @@ public class StoreTests
 		bool owned = false;
 		Assert.True(Vim.ReadAvailableSkinSN3(ref owned));
 		Assert.True(owned);
-		Assert.Equal(5, Foils());
+		Assert.Equal(5, TestHost.Foils());
 
 		// The same skin again: already had, and the skin just bought is no longer pending.
 		Vim.SaveFoilCards(40);
@@ -143,7 +109,7 @@ public class StoreTests
 		AssertItemsLocked(true);
 		TestHost.Run("send TradeChecker FinalizePurchase");
 		Assert.True(TestHost.Active("PromptError"));
-		Assert.Equal(40, Foils());
+		Assert.Equal(40, TestHost.Foils());
 		TestHost.Run("key escape", "wait 1");
 		Assert.False(TestHost.Active("PromptAlreadyHaveSkin"));
 
@@ -173,8 +139,8 @@ public class StoreTests
 		int shields = -1;
 		Assert.True(Vim.ReadShields2(ref shields));
 		Assert.Equal(1, shields);
-		Assert.Equal(5, Foils());
-		Assert.Equal(2000, Coins());
+		Assert.Equal(5, TestHost.Foils());
+		Assert.Equal(2000, TestHost.Coins());
 		Assert.Equal(0, PlayerPrefs.GetInt("cspnt", 0));
 		TestHost.Run("key escape", "wait 1");
 
@@ -184,7 +150,7 @@ public class StoreTests
 		TestHost.Run("send TradeChecker FinalizePurchase");
 		Assert.True(TestHost.Active("PromptError"));
 		Assert.False(TestHost.Active("PromptConfirmation"));
-		Assert.Equal(500, Coins());
+		Assert.Equal(500, TestHost.Coins());
 		int potions = -1;
 		Assert.True(Vim.ReadPotions(ref potions));
 		Assert.Equal(0, potions);
@@ -202,16 +168,16 @@ public class StoreTests
 		Assert.Equal("50 xp", TestHost.Label("QuestXpLabel"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Q3TC", 0));
 		Assert.Equal(2500, PlayerPrefs.GetInt("cspnt", 0));
-		Assert.Equal(0, Count(output, achievement));
+		Assert.Equal(0, TestHost.Count(output, achievement));
 		TestHost.Run("key escape", "wait 3");
 		Assert.False(TestHost.Active("QuestCompleteBanner"));
 
 		output = TestHost.Capture("send TradeChecker CheckGhostPotion", "send TradeChecker FinalizePurchase", "key escape", "wait 1",
 			"send TradeChecker CheckGhostPotion", "send TradeChecker FinalizePurchase");
 		Assert.Equal(4500, PlayerPrefs.GetInt("cspnt", 0));
-		Assert.Equal(1, Count(output, achievement));
+		Assert.Equal(1, TestHost.Count(output, achievement));
 		Assert.False(TestHost.Active("QuestCompleteBanner"));
-		Assert.Equal(5500, Coins());
+		Assert.Equal(5500, TestHost.Coins());
 	}
 
 	[Fact]
@@ -220,7 +186,7 @@ public class StoreTests
 		TestHost.Start("StoreScene");
 		Vim.SaveCoins(1234);
 		Vim.SaveFoilCards(56);
-		Reload();
+		TestHost.Load("StoreScene");
 		Assert.Equal("1234 ", TestHost.Label("CoinsLabel"));
 		Assert.Equal("56 ", TestHost.Label("FoilsLabel"));
 		AssertPacksUsable(true);
@@ -230,7 +196,7 @@ public class StoreTests
 		Assert.True(TestHost.Active("BillingPromptFailed"));
 		Assert.Equal("There has been an error with your purchase... D:", TestHost.Label("BillingErrorTitleLabel"));
 		Assert.Equal("Error purchasing: Purchase not paid: billing is not available here", TestHost.Label("BillingErrorLabel"));
-		Assert.Equal(56, Foils());
+		Assert.Equal(56, TestHost.Foils());
 		Assert.Equal("56 ", TestHost.Label("FoilsLabel"));
 		AssertPacksUsable(false);
 
@@ -256,7 +222,7 @@ public class StoreTests
 		}
 		Assert.True(TestHost.Active("BillingPromptConfirmation"));
 		Assert.Equal("20", TestHost.Label("BillingConfirmationLabel"));
-		Assert.Equal(76, Foils());
+		Assert.Equal(76, TestHost.Foils());
 		Assert.Equal("76 ", TestHost.Label("FoilsLabel"));
 		Assert.False(TestHost.Active("BillingPromptFailed"));
 	}
@@ -285,8 +251,8 @@ public class StoreTests
 		Assert.False(TestHost.Active("MenuSceneLauncher"));
 		output += TestHost.Capture("wait 0.1");
 		Assert.True(TestHost.Active("MenuSceneLauncher"));
-		Assert.Equal(1, Count(output, "audio: Play PaperRipSound"));
-		Assert.Equal(1, Count(output, "audio: Play Button"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play PaperRipSound"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play Button"));
 		TestHost.Run("wait 0.4");
 		Assert.Equal("StoreScene", EngineHost.CurrentScene);
 		TestHost.Run("wait 0.3");
@@ -296,7 +262,7 @@ public class StoreTests
 		Assert.Equal("StoreScene", EngineHost.CurrentScene);
 		AssertPacksUsable(true);
 		output = TestHost.Capture("send Billing Purchase20FoilCards");
-		Assert.Equal(1, Count(output, "Error purchasing. Error code: Purchase not paid: billing is not available here"));
+		Assert.Equal(1, TestHost.Count(output, "Error purchasing. Error code: Purchase not paid: billing is not available here"));
 		Assert.True(TestHost.Active("BillingPromptFailed"));
 	}
 
@@ -311,8 +277,8 @@ public class StoreTests
 		Assert.False(TestHost.Active("MenuSceneLauncher"));
 		Assert.False(TestHost.Active("PromptFailed"));
 		AssertItemsLocked(false);
-		Assert.Equal(1, Count(output, "audio: Play Button"));
-		Assert.Equal(0, Count(output, "audio: Play PaperRipSound"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play Button"));
+		Assert.Equal(0, TestHost.Count(output, "audio: Play PaperRipSound"));
 
 		// The trade-type prompt's back key also drops the pending trade.
 		Vim.SaveCoins(5000);
@@ -322,8 +288,8 @@ public class StoreTests
 		AssertItemsLocked(false);
 		TestHost.Run("send TradeChecker FinalizePurchase");
 		Assert.True(TestHost.Active("PromptError"));
-		Assert.Equal(5000, Coins());
-		Assert.Equal(100, Foils());
+		Assert.Equal(5000, TestHost.Coins());
+		Assert.Equal(100, TestHost.Foils());
 	}
 
 	[Fact]
@@ -333,8 +299,8 @@ public class StoreTests
 		TestHost.Run("send TradeChecker CheckShield1");
 		string output = TestHost.Capture("key escape", "wait 1", "key escape", "wait 1");
 		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
-		Assert.Equal(0, Count(output, "audio: Play Button"));
-		Assert.Equal(1, Count(output, "audio: Play PaperRipSound"));
+		Assert.Equal(0, TestHost.Count(output, "audio: Play Button"));
+		Assert.Equal(1, TestHost.Count(output, "audio: Play PaperRipSound"));
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -62,18 +63,75 @@ public static class TestHost
 	/// </summary>
 	public static string Capture(params string[] commands)
 	{
+		return Capture(() => Run(commands));
+	}
+
+	public static string Capture(Action action)
+	{
 		TextWriter console = Console.Out;
 		StringWriter output = new StringWriter();
 		Console.SetOut(output);
 		try
 		{
-			Run(commands);
+			action();
 		}
 		finally
 		{
 			Console.SetOut(console);
 		}
 		return output.ToString();
+	}
+
+	/// <summary>
+	/// How many of the printed lines are exactly this one.
+	/// </summary>
+	public static int Count(string printed, string line)
+	{
+		return Regex.Matches(printed, "^" + Regex.Escape(line) + "\r?$", RegexOptions.Multiline).Count;
+	}
+
+	/// <summary>
+	/// The scene loaded as the game loads it, and its first frame run.
+	/// </summary>
+	public static void Load(string scene)
+	{
+		Application.LoadLevel(scene);
+		Run("wait 0.034");
+	}
+
+	/// <summary>
+	/// A value as the progress file holds it, null when it holds none.
+	/// </summary>
+	public static string Saved(string key)
+	{
+		foreach (string line in File.ReadAllLines(Environment.GetEnvironmentVariable("PLAYERPREFS_FILE")))
+		{
+			string[] parts = line.Split('\t');
+			if (parts[0] == key)
+			{
+				return parts[2];
+			}
+		}
+		return null;
+	}
+
+	public static int Coins()
+	{
+		int coins = -1;
+		Assert.True(ValuableItemsManager.Instance.ReadCoins(ref coins));
+		return coins;
+	}
+
+	public static int Foils()
+	{
+		int foils = -1;
+		Assert.True(ValuableItemsManager.Instance.ReadFoilCards(ref foils));
+		return foils;
+	}
+
+	public static bool ColliderOn(string name)
+	{
+		return Find(name).GetComponent<Collider>().enabled;
 	}
 
 	/// <summary>

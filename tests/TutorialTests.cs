@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -81,19 +80,6 @@ public class TutorialTests
 		}
 	}
 
-	static string Saved(string key)
-	{
-		foreach (string line in File.ReadAllLines(Environment.GetEnvironmentVariable("PLAYERPREFS_FILE")))
-		{
-			string[] parts = line.Split('\t');
-			if (parts[0] == key)
-			{
-				return parts[2];
-			}
-		}
-		return null;
-	}
-
 	[Fact]
 	public void FirstRunIsTheTutorialThenItIsSavedAndNormalRunsTakeOver()
 	{
@@ -115,7 +101,7 @@ public class TutorialTests
 		Play(Sections[3], Sections[4], Sections[5], Sections[6]);
 		Assert.Equal("7", TestHost.Label("CoinsLabel"));
 		Assert.True(TestHost.Active("ShieldAura"));
-		Assert.Equal("1", Saved("TutorialFinished"));
+		Assert.Equal("1", TestHost.Saved("TutorialFinished"));
 		Assert.False(TestHost.Active("GameOverHUD"));
 
 		// No turn at the next corner: a normal crash, with the resurrect offer, then the quests.
@@ -125,7 +111,7 @@ public class TutorialTests
 		TestHost.Run("send Player SkipResurrect", "wait 1");
 		Assert.False(TestHost.Active("TutorialAdvice"));
 		Assert.True(TestHost.Active("QuestCard1"));
-		Assert.Equal(Saved("Q1T"), TestHost.Label("Quest1Title"));
+		Assert.Equal(TestHost.Saved("Q1T"), TestHost.Label("Quest1Title"));
 	}
 
 	[Fact]
@@ -191,6 +177,6 @@ public class TutorialTests
 		Until("Tuto5_1");
 		TestHost.Run("wait 50");
 		Assert.StartsWith("You need to attack doors with the correct costume", TestHost.Label("TutorialAdvice"));
-		Assert.Null(Saved("TutorialFinished"));
+		Assert.Null(TestHost.Saved("TutorialFinished"));
 	}
 }
