@@ -21,6 +21,7 @@ public static class MainMenuScene
 		fadeIn.to = 1f;
 		fadeIn.duration = 0.5f;
 
+		// Play's target is its LaunchGameSceneNoLoading, Options' its LaunchOptionsSceneNoLoading.
 		ButtonFunctions play = Button("ButtonPlay", ui);
 		ButtonFunctions store = Button("ButtonStore", ui);
 		ButtonFunctions options = Button("ButtonOptions", ui);
@@ -82,6 +83,7 @@ public static class MainMenuScene
 		launcher.bf = store;
 		launcher.menuStart = menuStart;
 		launcher.sheetPromptAnim = sheet;
+		menuStart.storeSceneLauncher = launcher;
 
 		SkinPickerMainMenu skins = SceneKit.Add<SkinPickerMainMenu>("SkinPickerMainMenu");
 		skins.SallyNinja1 = SceneKit.Material("SALLY_Ninja1");

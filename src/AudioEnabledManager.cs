@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The sound and music settings outside the game scene, kept in PlayerPrefs "audioFxEnabled" and
-/// "audioMusicEnabled" (0 = off; missing or any other value = on), and the buttons' click sounds.
+/// "audioMusicEnabled" (0 = off; missing or any other value = on), the buttons' click sounds, and
+/// the SFX / Music audio categories, muted at the start where off.
 /// </summary>
 public class AudioEnabledManager : MonoBehaviour
 {
@@ -28,7 +29,12 @@ public class AudioEnabledManager : MonoBehaviour
 	{
 		if (!audioFxEnabled)
 		{
+			AudioController.SetCategoryVolume("SFX", 0f);
 			ForceDeactivateFXButtons();
+		}
+		if (!audioMusicEnabled)
+		{
+			AudioController.SetCategoryVolume("Music", 0f);
 		}
 	}
 	#endregion

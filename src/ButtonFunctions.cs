@@ -88,6 +88,18 @@ public class ButtonFunctions : MonoBehaviour
 		Application.LoadLevel("StoreScene");
 	}
 	
+	public void LaunchGameSceneNoLoading()
+	{
+		Time.timeScale = 1f;
+		Application.LoadLevel("GameScene");
+	}
+	
+	public void LaunchOptionsSceneNoLoading()
+	{
+		Time.timeScale = 1f;
+		Application.LoadLevel("OptionsScene");
+	}
+	
 	public void QuitApp()
 	{
 		Application.Quit();

@@ -16,6 +16,7 @@ public class MenuSceneLauncher : MonoBehaviour
 	{
 		if (menuScenePending && ready)
 		{
+			MainMenuStart.fromStore = true;
 			bf.LaunchMainMenuSceneNoLoading();
 		}
 	}

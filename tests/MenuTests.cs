@@ -146,13 +146,40 @@ public class MenuTests
 	[Fact]
 	public void ComingBackFromTheStoreTheSheetPlaysBackFaster()
 	{
-		TestHost.Start("MainMenuScene");
-		TestHost.Run("send StoreSceneLauncher StartFromStore", "wait 0.2");
+		TestHost.Start("StoreScene");
+		TestHost.Run("key escape", "wait 0.8");
+		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
 		Assert.True(TestHost.Active("StoreSceneLauncher"));
 		// The 0.4 s clip at 1.4 times its speed.
-		TestHost.Run("wait 0.15");
+		TestHost.Run("wait 0.35");
 		Assert.False(TestHost.Active("StoreSceneLauncher"));
-		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
+	}
+
+	[Fact]
+	public void MenuButtonsLeadToTheGameAndTheOptions()
+	{
+		TestHost.Start("MainMenuScene", "TutorialFinished\tint\t1");
+		TestHost.Run("send ButtonOptions LaunchOptionsSceneNoLoading");
+		Assert.Equal("OptionsScene", EngineHost.CurrentScene);
+		TestHost.Load("MainMenuScene");
+		TestHost.Run("send ButtonPlay LaunchGameSceneNoLoading", "wait 8");
+		Assert.Equal("GameScene", EngineHost.CurrentScene);
+		Assert.True(TestHost.Find("Player").transform.position.z > 40f);
+	}
+
+	[Fact]
+	public void MenuPlaysTheThemeOnlyWithMusicOnAndMutesWhatIsOff()
+	{
+		string output = TestHost.Capture(() => TestHost.Start("MainMenuScene"));
+		Assert.Equal(1, TestHost.Count(output, "audio: PlayMusic MenuTheme"));
+		Assert.Equal(0, TestHost.Count(output, "audio: volume SFX 0"));
+		// Opened directly, not from the store: no sheet.
+		Assert.False(TestHost.Active("StoreSceneLauncher"));
+
+		output = TestHost.Capture(() => TestHost.Start("MainMenuScene", "audioFxEnabled\tint\t0", "audioMusicEnabled\tint\t0"));
+		Assert.Equal(0, TestHost.Count(output, "audio: PlayMusic MenuTheme"));
+		Assert.Equal(1, TestHost.Count(output, "audio: volume SFX 0"));
+		Assert.Equal(1, TestHost.Count(output, "audio: volume Music 0"));
 	}
 
 	[Fact]
