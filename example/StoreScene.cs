@@ -45,7 +45,7 @@ public static class StoreScene
 
 		// Trading: the controller and its prompts.
 		GameObject tradeObject = SceneKit.Make("TradeChecker");
-		tradeObject.AddComponent<TradingBasicStuff>();
+		TradingBasicStuff trading = tradeObject.AddComponent<TradingBasicStuff>();
 		TradeChecker trade = tradeObject.AddComponent<TradeChecker>();
 		trade.bfButtons = itemButtons;
 		trade.draggerCollider = draggerCollider;
@@ -102,6 +102,8 @@ public static class StoreScene
 		BillingBasicStuff billing = SceneKit.Add<BillingBasicStuff>("Billing");
 		billing.coinsLabel = SceneKit.Label("CoinsLabel", ui);
 		billing.foilsLabel = SceneKit.Label("FoilsLabel", ui);
+		trading.coinsLabel = billing.coinsLabel;
+		trading.foilsLabel = billing.foilsLabel;
 		billing.label1Num = priceNums[0];
 		billing.label1Curr = priceCurrs[0];
 		billing.label2Num = priceNums[1];

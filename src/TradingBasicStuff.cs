@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Store trades: pays for an item with coins or foil cards and grants it.
+/// Store trades: pays for an item with coins or foil cards, shows the new balance and grants it.
 /// </summary>
 public class TradingBasicStuff : MonoBehaviour
 {
@@ -28,6 +28,12 @@ public class TradingBasicStuff : MonoBehaviour
 	
 	public static TradingBasicStuff Instance;
 	
+	/// <summary>
+	/// The store's balance labels, the same as BillingBasicStuff's.
+	/// </summary>
+	public ChangeLabelText coinsLabel;
+	public ChangeLabelText foilsLabel;
+	
 	#region Unity Methods
 	void Awake()
 	{
@@ -38,8 +44,8 @@ public class TradingBasicStuff : MonoBehaviour
 	#region Public Methods
 	/// <summary>
 	/// Returns false and changes nothing when the item has no price in that currency, the balance
-	/// cannot be read or is too low. Otherwise saves the balance less the price, grants the item
-	/// and returns true.
+	/// cannot be read or is too low. Otherwise saves and shows the balance less the price, grants
+	/// the item and returns true.
 	/// </summary>
 	public bool TryTradeItem(ItemId item, TradeType type)
 	{
@@ -57,6 +63,7 @@ public class TradingBasicStuff : MonoBehaviour
 				return false;
 			}
 			ValuableItemsManager.Instance.SaveCoins(balance - price);
+			coinsLabel.SetLabelText((balance - price).ToString()+" ");
 		}
 		else
 		{
@@ -65,6 +72,7 @@ public class TradingBasicStuff : MonoBehaviour
 				return false;
 			}
 			ValuableItemsManager.Instance.SaveFoilCards(balance - price);
+			foilsLabel.SetLabelText((balance - price).ToString()+" ");
 		}
 		
 		GrantItem(item);

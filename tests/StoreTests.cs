@@ -62,10 +62,9 @@ public class StoreTests
 		int shields = -1;
 		Assert.True(Vim.ReadShields1(ref shields));
 		Assert.Equal(1, shields);
-
-		TestHost.Load("StoreScene");
+		// The balance paid shows at once; the other label is left as the store opened with it.
 		Assert.Equal("4200 ", TestHost.Label("CoinsLabel"));
-		Assert.Equal("100 ", TestHost.Label("FoilsLabel"));
+		Assert.Equal("0 ", TestHost.Label("FoilsLabel"));
 	}
 
 	[Fact]
@@ -140,6 +139,7 @@ public class StoreTests
 		Assert.True(Vim.ReadShields2(ref shields));
 		Assert.Equal(1, shields);
 		Assert.Equal(5, TestHost.Foils());
+		Assert.Equal("5 ", TestHost.Label("FoilsLabel"));
 		Assert.Equal(2000, TestHost.Coins());
 		Assert.Equal(0, PlayerPrefs.GetInt("cspnt", 0));
 		TestHost.Run("key escape", "wait 1");
@@ -151,6 +151,7 @@ public class StoreTests
 		Assert.True(TestHost.Active("PromptError"));
 		Assert.False(TestHost.Active("PromptConfirmation"));
 		Assert.Equal(500, TestHost.Coins());
+		Assert.Equal("0 ", TestHost.Label("CoinsLabel"));
 		int potions = -1;
 		Assert.True(Vim.ReadPotions(ref potions));
 		Assert.Equal(0, potions);
