@@ -34,6 +34,8 @@ public static class MainMenuScene
 		GameObject page1 = SceneKit.Label("CreditsPage1", credits, "Credits").gameObject;
 		GameObject page2 = SceneKit.Label("CreditsPage2", credits, "Thanks").gameObject;
 		page2.SetActive(false);
+		// The target for turning to the second page (ActivateInScene).
+		page2.AddComponent<ButtonFunctions>();
 		ButtonFunctions closeCredits = Button("ButtonCloseCredits", credits);
 		credits.AddComponent<ChildrenActivator>().children = new GameObject[] { page1, closeCredits.gameObject };
 		credits.AddComponent<AutoDeactivate>().autoDeactivateWhat = new GameObject[] { page2 };

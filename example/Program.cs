@@ -56,7 +56,8 @@ public static class Program
 			{
 				Run(parts);
 			}
-			catch (ArgumentException e)
+			// A mistyped method (InvalidOperationException) or argument (FormatException) too.
+			catch (Exception e) when (e is ArgumentException || e is InvalidOperationException || e is FormatException)
 			{
 				Console.WriteLine("error: " + e.Message);
 			}
@@ -180,15 +181,16 @@ public static class Program
 
 /// <summary>
 /// Remembers each live object's active state and parent and each label's text, and prints what
-/// changed: "+NAME" / "-NAME" for an object turned on or off (a new object counts as turned on and
-/// a destroyed one as turned off, the top one of a new or destroyed hierarchy only), and
-/// "label NAME: TEXT" for a label whose text changed.
+/// changed: "+NAME" / "-NAME" for an object turned on or off (one turned off and on again counts as
+/// turned on, a new object too, and a destroyed one as turned off, the top one of a new or
+/// destroyed hierarchy only), and "label NAME: TEXT" for a label whose text changed.
 /// </summary>
 public class Watcher
 {
 	class Seen
 	{
 		public bool active;
+		public int timesTurnedOn;
 		// Compared by reference: a parent destroyed since still counts as one.
 		public GameObject parent;
 	}
@@ -216,7 +218,7 @@ public class Watcher
 		foreach (GameObject go in all)
 		{
 			Transform parent = go.transform.parent;
-			now[go] = new Seen { active = go.activeSelf, parent = parent != null ? parent.gameObject : null };
+			now[go] = new Seen { active = go.activeSelf, timesTurnedOn = EngineHost.TimesTurnedOn(go), parent = parent != null ? parent.gameObject : null };
 		}
 		if (print)
 		{
@@ -232,8 +234,9 @@ public class Watcher
 		{
 			Seen before;
 			Seen seen = now[go];
+			// Turned off and on again within the command counts as turned on.
 			bool changed = objects.TryGetValue(go, out before)
-				? before.active != seen.active
+				? before.active != seen.active || (seen.active && before.timesTurnedOn != seen.timesTurnedOn)
 				: seen.active && ((object)seen.parent == null || objects.ContainsKey(seen.parent));
 			if (print && changed)
 			{

@@ -81,9 +81,10 @@ public class MenuTests
 	{
 		TestHost.Start("MainMenuScene");
 		TestHost.Run("send Credits ActivateInScene");
-		// The player turned to the second page.
+		// The player turned to the second page (and page 1 was off).
 		TestHost.Find("CreditsPage1").SetActive(false);
-		TestHost.Find("CreditsPage2").SetActive(true);
+		TestHost.Run("send CreditsPage2 ActivateInScene");
+		Assert.True(TestHost.Active("CreditsPage2"));
 		TestHost.Run("key escape");
 		Assert.False(TestHost.Active("Credits"));
 

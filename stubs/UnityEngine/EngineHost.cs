@@ -84,6 +84,12 @@ namespace UnityEngine
 			return emitter.bursts;
 		}
 
+		// How many times SetActive turned go on: tells an object turned off and on again.
+		public static int TimesTurnedOn(GameObject go)
+		{
+			return go.timesTurnedOn;
+		}
+
 		// What an NGUI button does on a click: calls method (public or private, with no parameter
 		// or one) on every MonoBehaviour of go that has it. An int argument is converted for a
 		// float parameter. Throws if no script on go has the method.

@@ -12,6 +12,8 @@ namespace UnityEngine
 		// A template made by Resources.Load: survives scene loads.
 		internal bool resourceAsset;
 		bool active = true;
+		// How many times SetActive turned it on.
+		internal int timesTurnedOn;
 		Transform ownTransform;
 
 		public string tag = "Untagged";
@@ -80,6 +82,10 @@ namespace UnityEngine
 				return;
 			}
 			active = value;
+			if (value)
+			{
+				timesTurnedOn++;
+			}
 			Engine.Refresh(this);
 		}
 
