@@ -91,8 +91,12 @@ public class GameTests
 	public void AfterTheCutsceneThePlayerRunsForwardAndTheDistanceCounts()
 	{
 		TestHost.Start("GameScene", NoTutorial);
-		Assert.True(TestHost.Active("Bully") || Player.transform.position.z < 15f);
-		TestHost.Run("wait 6.2");
+		// The cutscene, after the start's 1.1 s of preloading: the bully is there and the run has
+		// not begun.
+		TestHost.Run("wait 1.2");
+		Assert.True(TestHost.Active("Bully"));
+		Assert.False(TestHost.Active("ButtonAttack"));
+		TestHost.Run("wait 5");
 		Assert.False(TestHost.Active("Bully"));
 		Assert.True(TestHost.Active("ButtonAttack"));
 		float z = Player.transform.position.z;

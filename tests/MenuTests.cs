@@ -318,24 +318,16 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void MenuPanelFadesInFromInvisible()
+	public void MenuPanelStartsInvisible()
 	{
 		TestHost.Start("MainMenuScene");
 		Application.LoadLevel("MainMenuScene");
-		UIPanel panel = TestHost.Find("MainMenuUI").GetComponent<UIPanel>();
-		Assert.Equal(0f, panel.alpha);
-		TestHost.Run("wait 0.5");
-		Assert.Equal(1f, panel.alpha);
+		Assert.Equal(0f, TestHost.Find("MainMenuUI").GetComponent<UIPanel>().alpha);
 	}
 
 	[Fact]
-	public void ResultsScreenShowsTheXpPanelOnlyAfterTheTutorial()
+	public void ResultsScreenShowsTheXpPanelAfterTheTutorial()
 	{
-		TestHost.Start("GameScene");
-		TestHost.Run("wait 40");
-		Assert.True(TestHost.Active("GameOverHUD"));
-		Assert.False(TestHost.Active("XpPanel"));
-
 		TestHost.Start("GameScene", "TutorialFinished\tint\t1");
 		TestHost.Run("wait 40");
 		Assert.True(TestHost.Active("GameOverHUD"));

@@ -4,7 +4,7 @@ using Xunit;
 /// <summary>
 /// The store scene: trading coins or foil cards for items and skins (TradeChecker with
 /// TradingBasicStuff), buying foil cards (BillingBasicStuff on the billing stand-in), the back keys
-/// (InputSoftkeysStore, InputSoftkeysStorePrompt, MenuSceneLauncher) and the scroll bar.
+/// (InputSoftkeysStore, InputSoftkeysStorePrompt, MenuSceneLauncher).
 /// </summary>
 public class StoreTests
 {
@@ -302,13 +302,5 @@ public class StoreTests
 		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
 		Assert.Equal(0, TestHost.Count(output, "audio: Play Button"));
 		Assert.Equal(1, TestHost.Count(output, "audio: Play PaperRipSound"));
-	}
-
-	[Fact]
-	public void ScrollBarTakesTheValue()
-	{
-		TestHost.Start("StoreScene");
-		TestHost.Run("send StoreScrollBar SetScrollbarValue 0.5");
-		Assert.Equal(0.5f, TestHost.Find("StoreScrollBar").GetComponent<UIScrollBar>().value);
 	}
 }

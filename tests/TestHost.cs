@@ -59,6 +59,15 @@ public static class TestHost
 	}
 
 	/// <summary>
+	/// One frame of the given length, checked as Run checks a command.
+	/// </summary>
+	public static void Step(float seconds)
+	{
+		EngineHost.Step(seconds);
+		Assert.True(errors.ToString().Length == 0, errors.ToString());
+	}
+
+	/// <summary>
 	/// Runs example commands and returns what they printed.
 	/// </summary>
 	public static string Capture(params string[] commands)
@@ -141,7 +150,7 @@ public static class TestHost
 	{
 		EngineHost.Reset();
 		Scenes.Build(scene);
-		EngineHost.Step(1f / 30f);
+		Step(1f / 30f);
 	}
 
 	public static GameObject Find(string name)

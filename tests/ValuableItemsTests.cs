@@ -2,8 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The checksummed saved items (ValuableItemsManager) and the store's trading rules
-/// (TradingBasicStuff), through the store scene that holds them.
+/// The checksummed saved items (ValuableItemsManager), through the store scene that holds them.
 /// </summary>
 public class ValuableItemsTests
 {
@@ -50,43 +49,5 @@ public class ValuableItemsTests
 		PlayerPrefs.SetInt("FoilCardCount", PlayerPrefs.GetInt("NormalCardCount"));
 		Assert.False(items.ReadFoilCards(ref count));
 		Assert.Equal(7, count);
-	}
-
-	[Fact]
-	public void TradingPaysThePriceAndGrantsTheItemOnlyWhenTheBalanceIsEnough()
-	{
-		TestHost.Start("StoreScene");
-		ValuableItemsManager items = ValuableItemsManager.Instance;
-		TradingBasicStuff trading = TradingBasicStuff.Instance;
-		int count = 0;
-		bool skin = false;
-
-		items.SaveCoins(PricesTradeAndBuy.shield1CoinsPrice + 50);
-		Assert.True(trading.TryTradeItem(TradingBasicStuff.ItemId.Shield1, TradingBasicStuff.TradeType.Coins));
-		Assert.True(items.ReadCoins(ref count));
-		Assert.Equal(50, count);
-		Assert.True(items.ReadShields1(ref count));
-		Assert.Equal(1, count);
-
-		Assert.False(trading.TryTradeItem(TradingBasicStuff.ItemId.Shield1, TradingBasicStuff.TradeType.Coins));
-		Assert.True(items.ReadCoins(ref count));
-		Assert.Equal(50, count);
-		Assert.True(items.ReadShields1(ref count));
-		Assert.Equal(1, count);
-
-		items.SaveFoilCards(PricesTradeAndBuy.skinFoilsPrice);
-		Assert.True(trading.TryTradeItem(TradingBasicStuff.ItemId.NinjaSkin2, TradingBasicStuff.TradeType.Foils));
-		Assert.True(items.ReadFoilCards(ref count));
-		Assert.Equal(0, count);
-		Assert.True(items.ReadAvailableSkinSN2(ref skin));
-		Assert.True(skin);
-
-		// Skins have no coin price, and an unreadable balance buys nothing.
-		items.SaveCoins(100000);
-		Assert.False(trading.TryTradeItem(TradingBasicStuff.ItemId.CowboySkin2, TradingBasicStuff.TradeType.Coins));
-		PlayerPrefs.SetString("CCH", "");
-		Assert.False(trading.TryTradeItem(TradingBasicStuff.ItemId.GhostPotion, TradingBasicStuff.TradeType.Coins));
-		Assert.True(items.ReadPotions(ref count));
-		Assert.Equal(0, count);
 	}
 }

@@ -73,11 +73,11 @@ public class WorldTests
 			{
 				handled = corner.transform.position;
 				lastCorner = corner.name;
-				Program.Swipe(corner.name.StartsWith("PathTileRight") ? "right" : "left");
+				TestHost.Run("swipe " + (corner.name.StartsWith("PathTileRight") ? "right" : "left"));
 			}
 			else
 			{
-				EngineHost.Step(1f / 30f);
+				TestHost.Step(1f / 30f);
 			}
 		}
 		Assert.False(Player.IsPlayerCrashed());
@@ -448,7 +448,7 @@ public class WorldTests
 			Assert.Equal(rows[i], mesh.uv[0].y, 4);
 			Assert.Equal(rows[i] + 1f, mesh.uv[2].y, 4);
 			Assert.Equal(Mathf.Max(0f, 1f - i / 3f), fx.slashFadeMaterial.material.color.a, 3);
-			EngineHost.Step(0.1f);
+			TestHost.Step(0.1f);
 		}
 	}
 
@@ -521,10 +521,10 @@ public class WorldTests
 		Assert.True(pickup.activeInHierarchy);
 		ParticleEmitter sparkle = Legacy(pickup);
 		GameObject blink = sparkle.gameObject;
-		EngineHost.Step(1f / 30f);
+		TestHost.Step(1f / 30f);
 		Assert.False(blink.activeSelf);
 		Assert.Equal(0, EngineHost.EmittedBursts(sparkle));
-		EngineHost.Step(1f / 30f);
+		TestHost.Step(1f / 30f);
 		Assert.True(blink.activeSelf);
 		Assert.Equal(1, EngineHost.EmittedBursts(sparkle));
 	}
@@ -572,7 +572,7 @@ public class WorldTests
 		List<float> offsets = new List<float>();
 		for (int i = 0; i < 20; i++)
 		{
-			EngineHost.Step(0.05f);
+			TestHost.Step(0.05f);
 			offsets.Add((cam.localPosition - pose).magnitude);
 		}
 		Assert.All(offsets.Take(9), o => Assert.True(o > 0f && o <= 0.5f));

@@ -7,9 +7,7 @@ public class GooglePurchase
 {
 	public enum GooglePurchaseState
 	{
-		Purchased = 0,
-		Canceled = 1,
-		Refunded = 2
+		Purchased = 0
 	}
 
 	internal GooglePurchase(string productId, GooglePurchaseState purchaseState)

@@ -6,12 +6,6 @@
 /// </summary>
 public class GoogleSkuInfo
 {
-	internal GoogleSkuInfo(string productId, string price)
-	{
-		this.productId = productId;
-		this.price = price;
-	}
-
 	public string productId { get; private set; }
 
 	/// <summary>

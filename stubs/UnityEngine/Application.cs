@@ -123,9 +123,6 @@ namespace UnityEngine
 	{
 		DontShow = -1,
 		Large = 0,
-		InversedLarge = 1,
-		Small = 2,
-		InversedSmall = 3,
 	}
 
 	// State only: nothing is drawn.

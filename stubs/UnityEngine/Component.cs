@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine (Unity 4 API): components and behaviours. Not Unity's code.
-using System;
 
 namespace UnityEngine
 {
@@ -34,20 +33,10 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get => owner.tag;
-			set => owner.tag = value;
-		}
-
-		// Legacy shortcuts: the first component of that kind on the same object.
+		// Legacy shortcut: the first collider on the same object.
 		public Collider collider => owner.GetComponent<Collider>();
 
-		public Animation animation => owner.GetComponent<Animation>();
-
 		public T GetComponent<T>() => owner.GetComponent<T>();
-
-		public Component GetComponent(Type type) => owner.GetComponent(type);
 
 		public bool CompareTag(string tag) => owner.tag == tag;
 

@@ -73,8 +73,6 @@ namespace UnityEngine
 
 		public Animation animation => GetComponent<Animation>();
 
-		public Collider collider => GetComponent<Collider>();
-
 		public void SetActive(bool value)
 		{
 			if (destroyed || active == value)

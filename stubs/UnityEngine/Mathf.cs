@@ -8,7 +8,6 @@ namespace UnityEngine
 		public const float Infinity = float.PositiveInfinity;
 
 		public static float Abs(float f) => Math.Abs(f);
-		public static int Abs(int i) => Math.Abs(i);
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static float Cos(float f) => (float)Math.Cos(f);
 		public static int FloorToInt(float f) => (int)Math.Floor(f);
@@ -40,8 +39,6 @@ namespace UnityEngine
 		public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
 
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) => SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
 
 		// A critically damped spring towards target (the exponential decay e^-x approximated by
 		// 1 / (1 + x + 0.48x^2 + 0.235x^3)); it never overshoots the target.

@@ -16,8 +16,6 @@ namespace UnityEngine
 		public float duration { get; set; } = 1f;
 		public bool loop { get; set; }
 
-		public bool isPlaying => IsAlive(false);
-
 		// Child systems play and stop with their parent, as in Unity. Inactive ones stay off.
 		public void Play()
 		{

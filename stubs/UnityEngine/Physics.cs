@@ -80,19 +80,11 @@ namespace UnityEngine
 		public Collider collider { get; internal set; }
 		public Vector3 point { get; internal set; }
 		public float distance { get; internal set; }
-
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 
 	public struct LayerMask
 	{
 		int mask;
-
-		public int value
-		{
-			get => mask;
-			set => mask = value;
-		}
 
 		public static implicit operator int(LayerMask m) => m.mask;
 

@@ -64,15 +64,6 @@ namespace UnityEngine
 			this.shader = shader;
 		}
 
-		public Material(Material source)
-		{
-			name = source.name;
-			shader = source.shader;
-			mainTexture = source.mainTexture;
-			color = source.color;
-			vectors = new Dictionary<string, Vector4>(source.vectors);
-		}
-
 		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 		public Color color { get; set; } = Color.white;
