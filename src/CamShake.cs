@@ -43,6 +43,12 @@ public class CamShake: MonoBehaviour
 			{
 				shake_intensity -= shake_decay * Time.deltaTime;
 			}
+			// Once the shake has died out, the pose it started from is put back.
+			if (shake_intensity <= 0)
+			{
+				transform.localPosition = originPosition;
+				transform.rotation = originRotation;
+			}
 			
 			if (shake_duration > 0)
 			{
@@ -54,12 +60,16 @@ public class CamShake: MonoBehaviour
 	
 	#region Public Methods
 	/// <summary>
-	/// A one-shot shake: duration is zero, so decay starts on the next frame.
+	/// A one-shot shake: duration is zero, so decay starts on the next frame. A shake already
+	/// running keeps the pose it started from.
 	/// </summary>
 	public void Shake(float intensity, float decay)
 	{
-		originPosition = transform.localPosition;
-		originRotation = transform.rotation;
+		if (shake_intensity <= 0)
+		{
+			originPosition = transform.localPosition;
+			originRotation = transform.rotation;
+		}
 		shake_intensity = intensity;
 		shake_decay = decay;
 		shake_duration = 0;
@@ -70,8 +80,11 @@ public class CamShake: MonoBehaviour
 	/// </summary>
 	public void ShakeContinuous(float intensity, float duration, float decay)
 	{
-		originPosition = transform.localPosition;
-		originRotation = transform.rotation;
+		if (shake_intensity <= 0)
+		{
+			originPosition = transform.localPosition;
+			originRotation = transform.rotation;
+		}
 		shake_intensity = intensity;
 		shake_duration = duration;
 		shake_decay = decay;

@@ -6,9 +6,10 @@ public class InputSoftkeysStore : MonoBehaviour {
 	public MenuSceneLauncher launcher;
 	public ButtonFunctions bf;
 	/// <summary>
-	/// A prompt can clear this during the one-frame wait to cancel leaving.
+	/// A prompt can clear this during the one-frame wait to cancel leaving; it is set again once the
+	/// wait is over.
 	/// </summary>
-	private bool menuFlag;
+	private bool menuFlag=true;
 	
 	void Awake () {
 		Instance=this;
@@ -16,14 +17,13 @@ public class InputSoftkeysStore : MonoBehaviour {
 	
 	void Update () {
 		if(Input.GetKeyDown(KeyCode.Escape)){
-			menuFlag=true;
 			StartCoroutine(CoMenuScene());
 		}
 	}
 	
 	IEnumerator CoMenuScene(){
-		// The one-frame delay lets a prompt's back handler in the same frame call CancelMenuScene
-		// first.
+		// The one-frame delay lets a prompt's back handler in the same frame call CancelMenuScene,
+		// whether it runs before or after this handler.
 		yield return null;//evitamos que el procesamiento del mismo evento se solape con otro hecho previamente, como si justo
 		//antes de entrar aqui el usuario hubiera pulsado el boton de bAutoDisabler, lo cual provocaria cancelar el menuScene
 		if(menuFlag){
@@ -35,6 +35,7 @@ public class InputSoftkeysStore : MonoBehaviour {
 			AudioController.Play("Button");
 			}
 		}
+		menuFlag=true;
 	}
 	
 	public void CancelMenuScene(){//called by prompt

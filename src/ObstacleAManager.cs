@@ -4,6 +4,7 @@ public class ObstacleAManager : ObstacleManager
 {
 	public Transform meshTransform;
 	public Transform mesh2OptionalTransform; 
+	private float mesh2Tilt;
 
 	void Start()
 	{
@@ -23,7 +24,10 @@ public class ObstacleAManager : ObstacleManager
 		if(mesh2OptionalTransform != null)
 		{
 			//needed exclusively for Cowboy Obstacle A
-			mesh2OptionalTransform.Rotate(0.0f, Random.Range(-19,19), 0.0f);
+			// The tilt replaces the last one instead of adding to it.
+			float tilt = Random.Range(-19,19);
+			mesh2OptionalTransform.Rotate(0.0f, tilt - mesh2Tilt, 0.0f);
+			mesh2Tilt = tilt;
 		}
 	}
 }

@@ -66,6 +66,8 @@ public class ParticleLifetime : MonoBehaviour
 		}
 		
 		myGO.SetActive(true);
+		// A replay drops the earlier play's timer; a new one starts below.
+		StopAllCoroutines();
 		
 		// Resets the clock that IsDead compares against lifetime.
 		startTime = Time.time;
@@ -120,8 +122,7 @@ public class ParticleLifetime : MonoBehaviour
         // world pose.
         myTransform.parent = parnt;
 
-        // Starts a new timeout. Calling this twice while active leaves two timers, and the first
-        // one deactivates early.
+        // Starts a new timeout.
         StartCoroutine(CoDeactivate());
     }
 

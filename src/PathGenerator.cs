@@ -951,7 +951,7 @@ public class PathGenerator : MonoBehaviour {
                     laneIndex = UnityEngine.Random.Range(-1, 1+1);
                 }
 
-                if (obstacleType >= 6 && distObst < 10) {
+                if (obstacleType >= 5 && distObst < 10) {
                     float diff = 10 - distObst;
                     posObstacle -= tempCurrentTile2.forward*diff;
                     distSecuriBlock += diff;

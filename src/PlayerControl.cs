@@ -1996,6 +1996,9 @@ public class PlayerControl : MonoBehaviour {
 									break;
 								}
 							}
+							// Without a destroy quest the gold shield still breaks a door for free.
+							else if(infiniteShield && manager.WhoAmI() == 3)
+								uploadAchievement = false;
 						}
 						
 						//Handle door destroy once	

@@ -19,8 +19,8 @@ public class SkinPicker : MonoBehaviour
 		if (!skincow) 		
 			skc = 0;
 		
-		// Saved value 2 maps to the Cowboy3 textures and 3 to Cowboy4; any other value matches no
-		// case and leaves the materials as they were.
+		// Saved value 2 is the options screen's third skin, the Cowboy4 textures it shows, as is 3;
+		// any other value matches no case and leaves the materials as they were.
 		switch (skc) 
 		{
 		// Each skin is a pair of textures, suffix _1 for the first material and _2 for the second,
@@ -38,9 +38,9 @@ public class SkinPicker : MonoBehaviour
 			SallyCowboy2.mainTexture = texture2;
 			break;
 		case 2:
-			Texture texturec1 = Resources.Load ("Textures/Characters/SALLY_Cowboy3_1") as Texture;
+			Texture texturec1 = Resources.Load ("Textures/Characters/SALLY_Cowboy4_1") as Texture;
 			SallyCowboy1.mainTexture = texturec1;
-			Texture texturec2 = Resources.Load ("Textures/Characters/SALLY_Cowboy3_2") as Texture;
+			Texture texturec2 = Resources.Load ("Textures/Characters/SALLY_Cowboy4_2") as Texture;
 			SallyCowboy2.mainTexture = texturec2;
 			break;
 		case 3:

@@ -69,6 +69,8 @@ public class StampAnim : MonoBehaviour {
 			// to 1 before playing.
 			myAnim[ "Stamp" ].speed = 0;
 			sprite.enabled = true;
+			if ( label != null )
+				label.enabled = true;
 		}
 	}
 }

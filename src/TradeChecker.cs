@@ -461,6 +461,30 @@ public class TradeChecker : MonoBehaviour
 					spriteJustBought.spriteName = "ghostpotion";
 					break;
 				}
+				case TradingBasicStuff.ItemId.CowboySkin2:
+				{
+					labelJustBoughtItemId.SetLabelText("Bandit");
+					spriteJustBought.spriteName = "skincowboy2";
+					break;
+				}
+				case TradingBasicStuff.ItemId.CowboySkin3:
+				{
+					labelJustBoughtItemId.SetLabelText("Mosby's");
+					spriteJustBought.spriteName = "skincowboy3";
+					break;
+				}
+				case TradingBasicStuff.ItemId.NinjaSkin2:
+				{
+					labelJustBoughtItemId.SetLabelText("Demigoth");
+					spriteJustBought.spriteName = "skinninja2";
+					break;
+				}
+				case TradingBasicStuff.ItemId.NinjaSkin3:
+				{
+					labelJustBoughtItemId.SetLabelText("Sassy");
+					spriteJustBought.spriteName = "skinninja3";
+					break;
+				}
 			}
 			
 			//SEE if purchase is valid for trade completion

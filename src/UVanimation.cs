@@ -37,8 +37,7 @@ public class UVanimation : MonoBehaviour
 								uvs [i] = new Vector2 (uvs [i].x, uvs [i].y - step);
 						}
 						mesh.uv = uvs;
-						// Each step starts the next one, so calling reset while a chain is running
-						// starts a second chain that also advances tile.
+						// Each step starts the next one; a reset stops the running chain first.
 						StartCoroutine (CoChangeUVs ());
 				}
 	}
@@ -48,6 +47,7 @@ public class UVanimation : MonoBehaviour
 		tile = 0.0f;
 		Mesh mesh = slashMesh.mesh;
 		mesh.uv = initialUVs;
+		StopAllCoroutines ();
 		StartCoroutine (CoChangeUVs ());
 	}
 }

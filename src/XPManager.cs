@@ -201,7 +201,8 @@ public class XpManager : MonoBehaviour {
 			// about 250 steps.
 			float step=0.01f*prevXpToBeat*0.4f;
 			float fCurrentXp=xpGUI;
-			int initialXpGui=xpGUI;
+			// Counted from the level's 0 xp after a level-up, as xpGainedGUI is.
+			int initialXpGui=xpGUI-xpGainedGUI;
 			while(xpGainedGUI<XpGainedGUILimit){
 				int  oldXpGUI=xpGUI;
 				fCurrentXp=Mathf.Clamp(fCurrentXp+step,0,prevCurrentXp+XpGainedGUILimit);

@@ -287,6 +287,24 @@ public class GameTests
 	}
 
 	[Fact]
+	public void WithNoDestroyQuestTheGoldShieldStillBreaksADoorForNothing()
+	{
+		TestHost.Start("GameScene", NoTutorial, "firstTimeQuests\tint\t1", "Q1\tint\t1", "Q1O\tint\t700");
+		ValuableItemsManager.Instance.SaveShields3(1);
+		TestHost.Restart("GameScene");
+		TestHost.Run("wait 5.9", "send Player PressItemShield1");
+		Obstacle(9, 2f);
+		TestHost.Run("wait 0.4");
+		for (int i = 0; i < 3; i++)
+		{
+			Obstacle(0, 2f);
+			TestHost.Run("wait 0.4");
+		}
+		Assert.False(Player.IsPlayerCrashed());
+		Assert.True(TestHost.Active("ShieldAura"));
+	}
+
+	[Fact]
 	public void SpeedUpAddsFiveAndAGhostPassesObstaclesForFiveSeconds()
 	{
 		StartRunning();

@@ -291,6 +291,10 @@ public class MenuTests
 		skins = TestHost.Find("SkinPickerOptions").GetComponent<SkinPickerOptions>();
 		Assert.Equal("SALLY_Cowboy4_2", Texture(skins.SallyCowboy2));
 		Assert.Equal("SALLY_Ninja2_1", Texture(skins.SallyNinja1));
+
+		// The game dresses the cowboy in the skin chosen.
+		TestHost.Load("GameScene");
+		Assert.Equal("SALLY_Cowboy4_1", Texture(TestHost.Find("SkinPicker").GetComponent<SkinPicker>().SallyCowboy1));
 	}
 
 	[Fact]

@@ -96,6 +96,8 @@ public class StoreTests
 		Assert.Equal("Sassy", TestHost.Label("PurchaseFoilsItemLabel"));
 		Assert.Equal("35 ", TestHost.Label("PurchaseFoilsPriceLabel"));
 		TestHost.Run("send TradeChecker FinalizePurchase");
+		Assert.Equal("Sassy", TestHost.Label("JustBoughtItemLabel"));
+		Assert.Equal("skinninja3", TestHost.Find("JustBoughtSprite").GetComponent<UISprite>().spriteName);
 		bool owned = false;
 		Assert.True(Vim.ReadAvailableSkinSN3(ref owned));
 		Assert.True(owned);
@@ -291,6 +293,16 @@ public class StoreTests
 		Assert.True(TestHost.Active("PromptError"));
 		Assert.Equal(5000, TestHost.Coins());
 		Assert.Equal(100, TestHost.Foils());
+
+		// The same when the store's handler runs after the prompt's in the frame.
+		InputSoftkeysStore first = InputSoftkeysStore.Instance;
+		InputSoftkeysStore late = SceneKit.Add<InputSoftkeysStore>("LateInputSoftkeysStore");
+		late.launcher = first.launcher;
+		first.enabled = false;
+		TestHost.Run("key escape", "wait 1", "send TradeChecker CheckShield1", "key escape", "wait 1");
+		Assert.Equal("StoreScene", EngineHost.CurrentScene);
+		TestHost.Run("key escape", "wait 1");
+		Assert.Equal("MainMenuScene", EngineHost.CurrentScene);
 	}
 
 	[Fact]

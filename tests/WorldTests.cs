@@ -450,6 +450,13 @@ public class WorldTests
 			Assert.Equal(Mathf.Max(0f, 1f - i / 3f), fx.slashFadeMaterial.material.color.a, 3);
 			TestHost.Step(0.1f);
 		}
+
+		// A second slash before the first has stepped starts the rows again, one step at a time.
+		fx.PlaySlashFX();
+		TestHost.Step(0.05f);
+		fx.PlaySlashFX();
+		TestHost.Step(0.1f);
+		Assert.Equal(-0.25f, mesh.uv[0].y, 4);
 	}
 
 	[Fact]
@@ -578,5 +585,16 @@ public class WorldTests
 		Assert.All(offsets.Take(9), o => Assert.True(o > 0f && o <= 0.5f));
 		Assert.True(offsets.Skip(5).Take(4).Max() <= 0.25f + 1e-4f);
 		Assert.Equal(offsets[18], offsets[19]);
+
+		// A shake on top of a shake still ends with the camera back where it rests.
+		Vector3 rest = cam.localPosition;
+		CamShake.Instance.Shake(0.5f, 1f);
+		TestHost.Step(0.05f);
+		CamShake.Instance.Shake(0.5f, 1f);
+		for (int i = 0; i < 20; i++)
+		{
+			TestHost.Step(0.05f);
+		}
+		Assert.Equal(rest, cam.localPosition);
 	}
 }
