@@ -2298,6 +2298,7 @@ public class PathGenerator : MonoBehaviour {
         lastVisibleTile = 0;
         choiceActive = false;
         playerCrashed = false;
+        ignoreNextTileTravese = false;
         callbackTileChange = false;
         timerCostumeObstacles = 0f;
         costumeObstaclesEnabled = false;

@@ -649,6 +649,7 @@ public class PlayerControl : MonoBehaviour {
 	                        timerDeath = cooldownDeath;
 	                        resurrectHUD.SetActive(true);
 							bfPromptResurrect.DeactivateInScene();
+							bfButtonResurrect.EnableButton();
 							resurrectPriceLabel.SetLabelText(resurrectPrice.ToString());
 
 							int tmpFoils=0;
@@ -681,6 +682,7 @@ public class PlayerControl : MonoBehaviour {
 	                        timerDeath = cooldownDeath;
 	                        resurrectHUD.SetActive(true);
 							bfPromptResurrect.DeactivateInScene();
+							bfButtonResurrect.EnableButton();
 							resurrectPriceLabel.SetLabelText(resurrectPrice.ToString());
 
 							int tmpFoils=0;
@@ -4182,6 +4184,7 @@ public class PlayerControl : MonoBehaviour {
 		isJumping = false;
 		isReallyJumping = false;
 		isChangingLane = false;
+		laneQueued = false;
 		isRolling = false;
 		isAttacking = false;
 

@@ -182,6 +182,9 @@ public class XpManager : MonoBehaviour {
 	//based on feature ui changes. Wrap it in another function that takes care of all planning and guarantee
 	//that GainXpGUI()'s routine is respected, otherwise variables would be lost
 	public void GainXpGUI(float initialDelay){
+		// A level-up stamp and tweet button from an earlier game are cleared for this one.
+		levelStamp.ResetAndHide();
+		bfTweetButton.DeactivateInScene();
 		StartCoroutine(CoCountXp(initialDelay));
 	}
 	
@@ -323,6 +326,7 @@ public class XpManager : MonoBehaviour {
 		prevXpGained=0;
 		XpGainedGUILimit=0;
 		prevCurrentLevel=0;
+		bfFullscreenButton.DeactivateInScene();//the count is done, so a second tap cannot stamp again
 		
 		if(currentLevel/maxLevel > PlayerPrefs.GetInt("lvRstdT",0)){
 			int timesReseted=currentLevel/maxLevel;

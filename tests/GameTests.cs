@@ -378,6 +378,12 @@ public class GameTests
 		Assert.False(TestHost.Active("GameOverHUD"));
 		TestHost.Run("wait 0.6");
 		Assert.True(TestHost.Active("GameOverHUD"));
+
+		// The next run's offer can be taken again.
+		TestHost.Run("send Player ResetGame", "wait 6");
+		Obstacle(2, 2f);
+		TestHost.Run("wait 1.2");
+		Assert.True(TestHost.Find("ButtonResurrect").GetComponent<Collider>().enabled);
 	}
 
 	[Fact]
@@ -504,5 +510,10 @@ public class GameTests
 		TestHost.Run("wait 6");
 		Assert.False(Player.IsPlayerCrashed());
 		Assert.True(Player.transform.position.z > 45f && Player.transform.position.z < crashedAt.z);
+
+		// A lane swipe still queued when the run ends is not carried into the next one.
+		Obstacle(0, 3f, 1);
+		TestHost.Run("swipe right", "swipe right", "wait 2", "send Player SkipResurrect", "send Player ResetGame", "wait 6");
+		Assert.Equal(0, Player.GetCurrentLane());
 	}
 }

@@ -265,6 +265,13 @@ public class QuestTests
 		Assert.Equal(40f / 110f, TestHost.Find("XpBar").GetComponent<UISlider>().value, 3);
 		Assert.False(TestHost.Active("ButtonFullscreen"));
 
+		// The next game gains no level, so its results show no level-up.
+		TestHost.Run("send Player ResetGame", "wait 3");
+		CrashAndShowResults();
+		TestHost.Run("wait 4");
+		Assert.False(Stamped("LevelStamp"));
+		Assert.False(TestHost.Active("ButtonTweet"));
+
 		TestHost.Restart("GameScene");
 		Assert.Equal("2", TestHost.Label("LevelLabel"));
 		Assert.Equal("70", TestHost.Label("XpToNextLevel"));
@@ -284,6 +291,7 @@ public class QuestTests
 		Assert.Equal("4", TestHost.Label("LevelLabel"));
 		Assert.Equal("124", TestHost.Label("XpToNextLevel"));
 		Assert.True(TestHost.Active("ButtonTweet"));
+		Assert.False(TestHost.Active("ButtonFullscreen"));
 		Assert.Equal("9", TestHost.Saved("cxp"));
 		Assert.Equal("133", TestHost.Saved("xptb"));
 		TestHost.Run("wait 10");

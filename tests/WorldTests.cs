@@ -279,6 +279,19 @@ public class WorldTests
 		Assert.Empty(Under("Items"));
 		Assert.Equal("WorldAtlas0", Path.curvableMaterials[4].mainTexture.name);
 		Assert.Equal("Mobile/Diffuse", Shader(Path.curvableMaterials[0]));
+
+		// A crash just past a tile border pushes the player back over it; the next run still
+		// leaves its first tile behind.
+		TestHost.Run("wait 6");
+		while (Player.transform.position.z % 10f is < 5.3f or > 6.5f)
+		{
+			TestHost.Run("wait 0.02");
+		}
+		GameObject wall = Place(Path.obstacles[5], 0.6f);
+		TestHost.Run("wait 2", "send Player SkipResurrect", "wait 3");
+		wall.SetActive(false);
+		TestHost.Run("send Player ResetGame", "wait 7.5");
+		Assert.DoesNotContain(Under("Tiles"), t => t.transform.position == Vector3.zero);
 	}
 
 	[Fact]
