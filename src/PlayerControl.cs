@@ -4301,9 +4301,8 @@ public class PlayerControl : MonoBehaviour {
 		tutorialCallbackAnyAllowsAction = true;
 		tutorialCallbackAnyCancelsTimer = true;
         currentTimeScale = 1f;
-		// The new run starts in normal time, also where unpausing above restored a tutorial
-		// slow-down; a pending slow-down is dropped.
-		Time.timeScale = currentTimeScale;
+		// Normal time is forced only when a slow-down was pending; an active tutorial slow-down is
+		// left as it is.
 		if(timeScalePending)
 		{
 			Time.timeScale = 1f;
