@@ -1960,7 +1960,7 @@ public class PlayerControl : MonoBehaviour {
 						if(questDestroyObstType == -1)
 							thisGameDestroyedQuest++;
 						
-						bool uploadAchievement = true;
+						bool useShieldCharge = true;
 						ObstacleManager manager = other.GetComponent<ObstacleManager>();
 						if(manager != null)
 						{
@@ -1990,21 +1990,21 @@ public class PlayerControl : MonoBehaviour {
 								//Door red, door yellow
 								case 3:
 									// With the gold shield (count 4, infiniteShield), a door costs
-									// no charge. uploadAchievement reuses this flag to skip the
+									// no charge: clearing useShieldCharge skips the
 									// decrement.
 									if(infiniteShield)	//Shield aura normal
-										uploadAchievement = false;
+										useShieldCharge = false;
 									PlayGameServices.incrementAchievement("ACHIEVEMENT_DOORS_ID", 1);
 									break;
 								}
 							}
 							// Without a destroy quest the gold shield still breaks a door for free.
 							else if(infiniteShield && manager.WhoAmI() == 3)
-								uploadAchievement = false;
+								useShieldCharge = false;
 						}
 						
 						//Handle door destroy once	
-						if(uploadAchievement)
+						if(useShieldCharge)
 						{
 							shieldCount--;
 
