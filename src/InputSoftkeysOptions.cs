@@ -7,12 +7,12 @@ public class InputSoftkeysOptions : MonoBehaviour {
 	/// Latches after the first back press so the return transition starts only once. SetFlag lets
 	/// other code block it.
 	/// </summary>
-	private bool flag;
+	private bool backDisabled;
 	
 	// Update is called once per frame
 	void Update () {
-		if(Input.GetKeyDown(KeyCode.Escape) && !flag){
-			flag=true;
+		if(Input.GetKeyDown(KeyCode.Escape) && !backDisabled){
+			backDisabled=true;
 			optionsControl.PlayAnimsReverse();
 			optionsControl.DelayedLoadMainMenuScene();
 			bAutoDisabler.AutoDisableCollider();
@@ -20,6 +20,6 @@ public class InputSoftkeysOptions : MonoBehaviour {
 	}
 	
 	public void SetFlag(){
-		flag=true;
+		backDisabled=true;
 	}
 }
