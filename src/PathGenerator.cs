@@ -629,7 +629,6 @@ public class PathGenerator : MonoBehaviour {
 
             int timerinstDecals = 0;
             int lastOrientationIndoorsAux = 0;
-            int spawnDecalType;
             for (int i = 0; i < numberOfStraightPath; i++) {
 
                 if (timerinstDecals <= 0 && UnityEngine.Random.value < 0.1f) {
@@ -871,7 +870,7 @@ public class PathGenerator : MonoBehaviour {
             uint auxLastVisibleTile = lastVisibleTile;
 
             pathTileIndex = straightTilesStartIndex+4;
-            int pathTileTypeIndex = SpawnTile(false, pathTileIndex);
+            SpawnTile(false, pathTileIndex);
             lastVisibleTile = auxLastVisibleTile;
         }
 
@@ -1126,17 +1125,17 @@ public class PathGenerator : MonoBehaviour {
                 Vector3 aux = posItemNow - tempCurrentTile2.forward*yDestIfObstacle;
                 if (!Physics.Linecast(posItemNow, aux) && !Physics.Linecast(aux, posItemNow)) {
                     
-                    bool testShouldInstantiateItem = false;
+                    bool itemBlocked = false;
                     if (luckPicked) {
                         Vector3 test = posItemNow + Vector3.up*0.45f;
                         Vector3 aux2 = aux + Vector3.up*0.45f;
 
                         if (Physics.Linecast(test, aux2) || Physics.Linecast(aux2, test)) {
-                            testShouldInstantiateItem = true;
+                            itemBlocked = true;
                         }
                     }
 
-                    if (!testShouldInstantiateItem) {
+                    if (!itemBlocked) {
 
                         forcedItem = -1;
 
@@ -1353,8 +1352,7 @@ public class PathGenerator : MonoBehaviour {
 
         if (item == null) {
 
-            Vector3 newPos = itemPos;
-            item = Instantiate(itemPrefabs[itemIndex], newPos, Quaternion.Euler(0f, 90*(tempOrientationHelper+2), 0f)) as GameObject;
+            item = Instantiate(itemPrefabs[itemIndex], itemPos, Quaternion.Euler(0f, 90*(tempOrientationHelper+2), 0f)) as GameObject;
             item.transform.parent = itemsParent;
 
             List<GameObject> auxList;
@@ -1369,8 +1367,7 @@ public class PathGenerator : MonoBehaviour {
         }
         else {
             item.SetActive(true);
-            Vector3 newPos = itemPos;
-            item.transform.position = newPos;
+            item.transform.position = itemPos;
             item.transform.rotation = Quaternion.Euler(0f, 90*(tempOrientationHelper+2), 0f);
         }
 
@@ -1525,8 +1522,7 @@ public class PathGenerator : MonoBehaviour {
     }
 
     private void SpawnTutorialElements(int nStraight) {
-        Vector3 aux = tempCurrentTile2.position;
-        Vector3 aux2 = aux;
+        Vector3 aux2 = tempCurrentTile2.position;
 
         switch (tutorialSection) {
             case 1: {
@@ -1792,8 +1788,7 @@ public class PathGenerator : MonoBehaviour {
 
             if (ch == 2) {
                 pathMarkedToDelete = path1Tile;
-                LuckOptions pickChoice = luck;
-                SpawnTilesVisibility(nStraightAux, true, true, 255, pickChoice);
+                SpawnTilesVisibility(nStraightAux, true, true, 255, luck);
                 if (luck == LuckOptions.Coins) {
                     ApplyCurvedShader();
                 }
@@ -1804,8 +1799,7 @@ public class PathGenerator : MonoBehaviour {
                 orientationHelper += 2;
 
                 currentTile = tempCurrentTile1;
-                LuckOptions pickChoice = luck;
-                SpawnTilesVisibility(-1, true, true, 255, pickChoice);
+                SpawnTilesVisibility(-1, true, true, 255, luck);
             }
         } 
     }
