@@ -34,7 +34,7 @@ public class ObstacleBManager : ObstacleManager
 
 	public override int WhoAmI ()
 	{
-		// 1 marks a log and 0 a door, matching the base type-id convention.
+		// 1 marks a log and 0 a locker, matching the base type-id convention.
 		if(isLog)
 			return 1;
 		else

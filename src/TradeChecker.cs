@@ -489,7 +489,7 @@ public class TradeChecker : MonoBehaviour
 			
 			//SEE if purchase is valid for trade completion
 			int qId = PlayerPrefs.GetInt("Q3");
-			if(qId == 7 && PlayerPrefs.GetInt("Q3TC", 0) != 1)
+			if(qId == (int)QuestManager.QuestMiscType.TradeCoins && PlayerPrefs.GetInt("Q3TC", 0) != 1)
 			{
 				questXpLabel.SetLabelText(PlayerPrefs.GetInt("Q3X").ToString()+" xp");
 				

@@ -86,7 +86,7 @@ public class XpManager : MonoBehaviour {
 		if(gameOverHUDAnim.isPlaying){
 			xpBar.value = 0;
 			if(XpGainedGUILimit>0){
-				float value = (xpGUI);
+				float value = xpGUI;
 				value=Mathf.Clamp(value,0,(prevCurrentXp+XpGainedGUILimit));
 				xpBar.value = value*prevXpToBeatInverse;
 			}
